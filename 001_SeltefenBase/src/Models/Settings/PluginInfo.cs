@@ -1,0 +1,35 @@
+using System.IO;
+
+namespace Seltefen.Base.Models.Settings
+{
+    public class PluginInfo
+    {
+        /// <summary>
+        /// Relative Debug build output folder for net6.0 with Windows separators.
+        /// </summary>
+        public const string DebugPathBin = @"bin\Debug\net6.0";
+
+        public string AssemblyName { get; set; }
+        public bool IsEnabled { get; set; }
+        public bool IsLocal { get; set; }
+        public bool IsSuccessfullyEnabled { get; set; }
+
+        public string LocalAssemblyVersion { get; set; }
+        public string OnlineAssemblyVersion { get; set; }
+        public bool IsDownloadAvailable { get; set; }
+
+        public string GetAssemblyFilename()
+        {
+
+            // Path.Combine with a single argument returns it unchanged, so "Foo" gives "Foo.dll"
+            // with no folder.
+            string sourcePath = Path.Combine(AssemblyName + ".dll");
+            return sourcePath;
+
+        }
+
+
+
+
+    }
+}
