@@ -27,7 +27,7 @@ namespace Seltefen.Base.Controllers
         }
 
         [System.Obsolete]
-        public BaseAdminController(IHostingEnvironment env, ISeltefenService service) : base(env, service)
+        public BaseAdminController(Microsoft.AspNetCore.Hosting.IHostingEnvironment env, ISeltefenService service) : base(env, service)
         {
         }
 

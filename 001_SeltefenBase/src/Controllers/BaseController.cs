@@ -20,7 +20,7 @@ namespace Seltefen.Base.Controllers
 
         [System.Obsolete]
 
-        public BaseController(IHostingEnvironment env, ISeltefenService service)
+        public BaseController(Microsoft.AspNetCore.Hosting.IHostingEnvironment env, ISeltefenService service)
         {
             this.service = service;
         }

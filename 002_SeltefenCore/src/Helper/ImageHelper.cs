@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats.Jpeg;
 using SixLabors.ImageSharp.Processing;
-using SixLabors.Primitives;
 namespace Seltefen.Core.Helper;
 public static class ImageHelper {
 

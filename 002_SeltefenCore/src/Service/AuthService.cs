@@ -134,12 +134,12 @@ public class AuthService : IAuthService
                     // the last in the list is the one stored.
                     if (cloudauthArticleLic.ArticleType == 0)
                     {
-                        var cfg = new Configuration() { ConfigID = 30, Type = "Core", Key = "LicCloud", Value = cloudauthArticleLic.Lic, ValueType = Configuration.CfgValueType.Cloud };
+                        var cfg = new Configuration() { ConfigID = 30, Type = "Core", Key = "LicCloud", Value = cloudauthArticleLic.Lic, ValueType = Configuration.CfgValueType.Internal };
                         ((BaseEntity)cfg).DTLastUpdate = DateTime.UtcNow;
                         con.Config.AddConfig(cfg, true);
                     } else if (cloudauthArticleLic.ArticleType == 1)
                     {
-                        var cfg = new Configuration() { ConfigID = 31, Type = "Core", Key = "LicPremium", Value = cloudauthArticleLic.Lic, ValueType = Configuration.CfgValueType.Cloud };
+                        var cfg = new Configuration() { ConfigID = 31, Type = "Core", Key = "LicPremium", Value = cloudauthArticleLic.Lic, ValueType = Configuration.CfgValueType.Internal };
                         ((BaseEntity)cfg).DTLastUpdate = DateTime.UtcNow;
                         con.Config.AddConfig(cfg, true);
                     }
@@ -155,7 +155,7 @@ public class AuthService : IAuthService
     private void updateLastLicStateCheck(IServiceScope scope, string val)
     {
         var con = scope.ServiceProvider.GetRequiredService<ISeltefenService>();
-        var cfg = new Configuration() { ConfigID = 32, Type = "Core", Key = "LicLastCheck", Value = val, ValueType = Configuration.CfgValueType.Cloud };
+        var cfg = new Configuration() { ConfigID = 32, Type = "Core", Key = "LicLastCheck", Value = val, ValueType = Configuration.CfgValueType.Internal };
         ((BaseEntity)cfg).DTLastUpdate = DateTime.UtcNow;
         con.Config.AddConfig(cfg, true);
     }

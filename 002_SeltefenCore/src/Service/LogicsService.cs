@@ -149,7 +149,7 @@ namespace Seltefen.Core.Service
             // Stored as lowercase "true" or "false", to match the BOOL value type.
             cmdtpl.LastValue = le.Enabled.ToString().ToLower();
             cmdtpl.LastValueChanged = DateTime.UtcNow;
-            cmdtpl.NeededValueType = WidgetValueTypes.BOOL;
+            cmdtpl.NeededValueType = WidgetValueTypes.TrueOrFalse;
             cmdtpl.ReadOnly = true;
             cmdtpl.Type = "Core";
 
@@ -576,7 +576,6 @@ namespace Seltefen.Core.Service
 
         public async Task FollowLinks(LogicOp lo, List<string> allOPCommandOfCurrentLogic = null, List<string> followOnlyThisOutputs = null, object injectValue = null, string appendValue2DictKey = null)
         {
-            string url = string.Empty;
             if (allOPCommandOfCurrentLogic == null)
             {
                 // Keys of every OpCommand in this logic, in the form "LogicID-OperatorKey".
@@ -629,11 +628,11 @@ namespace Seltefen.Core.Service
                                         {
                                             PropertyInfo pInfo = targetOP.GetType().GetProperty("customNvt", typeof(WidgetValueTypes));
                                             WidgetValueTypes wvt = (WidgetValueTypes)pInfo.GetValue(targetOP);
-                                            if (wvt == WidgetValueTypes.DOUBLE)
+                                            if (wvt == WidgetValueTypes.Decimal)
                                             {
                                                 val = val.Replace(".", ",");
                                             }
-                                            else if (wvt == WidgetValueTypes.BOOL)
+                                            else if (wvt == WidgetValueTypes.TrueOrFalse)
                                             {
                                                 val = val.Replace("true", "Ja").Replace("false", "Nein");
                                             }
@@ -746,7 +745,7 @@ namespace Seltefen.Core.Service
                             // Send
                             MimeMessage smsg = new MimeMessage();
                             smsg.From.Add(new MailboxAddress("Seltefen", dictCfg[ConfigurationKeyString.KeyEmailSmtpFromEmail]));
-                            smsg.To.Add(new MailboxAddress(receiver));
+                            smsg.To.Add(MailboxAddress.Parse(receiver));
                             smsg.Subject = subject;
                             smsg.Body = new TextPart("plain")
                             {
@@ -851,6 +850,7 @@ namespace Seltefen.Core.Service
 
                     case "OpCommandJsonRest":
                         var cmdJsonREST = lo as LogicOpCommandJsonRest;
+                        string url = string.Empty;
                         string result2JSON = string.Empty;
                         var sw = Stopwatch.StartNew();
 
@@ -1043,24 +1043,24 @@ namespace Seltefen.Core.Service
                             }
                         }
 
-                        var valType = WidgetValueTypes.STRING;
+                        var valType = WidgetValueTypes.StringText;
                         // The detected type decides how the comparison is done, for example
                         // numerically rather than as text.
-                        if (Global.ParseString(cInjVal) == Global.DataType.BOOL)
+                        if (Global.ParseString(cInjVal) == Global.DataType.System_Boolean)
                         {
-                            valType = WidgetValueTypes.BOOL;
+                            valType = WidgetValueTypes.TrueOrFalse;
                         }
-                        else if (Global.ParseString(cInjVal) == Global.DataType.NUMERIC)
+                        else if (Global.ParseString(cInjVal) == Global.DataType.System_Decimal)
                         {
-                            valType = WidgetValueTypes.DOUBLE;
+                            valType = WidgetValueTypes.Decimal;
                         }
-                        else if (Global.ParseString(cInjVal) == Global.DataType.INTEGER)
+                        else if (Global.ParseString(cInjVal) == Global.DataType.System_Int32)
                         {
-                            valType = WidgetValueTypes.INTEGER;
+                            valType = WidgetValueTypes.IntegerValue;
                         }
-                        else if (Global.ParseString(cInjVal) == Global.DataType.STRING)
+                        else if (Global.ParseString(cInjVal) == Global.DataType.System_String)
                         {
-                            valType = WidgetValueTypes.STRING;
+                            valType = WidgetValueTypes.StringText;
                         }
 
                         if (v5.customPickerOp.Operator(cInjVal, v5.customPickerConditionVal, valType))

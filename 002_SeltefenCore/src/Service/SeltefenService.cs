@@ -161,28 +161,28 @@ namespace Seltefen.Core.Service
 
             this.PersistentLogService.Initialize();
 
-            Config.AddConfig(new Configuration() { ConfigID = 10, Type = "Core", Key = "CloudEnabled", Value = "0", ValueType = Configuration.CfgValueType.Bool });
-            Config.AddConfig(new Configuration() { ConfigID = 11, Type = "Core", Key = "CloudToken", Value = "", ValueType = Configuration.CfgValueType.Invisible });
-            Config.AddConfig(new Configuration() { ConfigID = 12, Type = "Core", Key = "CloudServer", Value = "wss://cloud.example/", ValueType = Configuration.CfgValueType.Invisible });
-            Config.AddConfig(new Configuration() { ConfigID = 13, Type = "Core", Key = "SendDiagnoseAndUsageData", Value = "1", ValueType = Configuration.CfgValueType.Bool });
+            Config.AddConfig(new Configuration() { ConfigID = 10, Type = "Core", Key = "CloudEnabled", Value = "0", ValueType = Configuration.CfgValueType.TrueFalse });
+            Config.AddConfig(new Configuration() { ConfigID = 11, Type = "Core", Key = "CloudToken", Value = "", ValueType = Configuration.CfgValueType.Internal });
+            Config.AddConfig(new Configuration() { ConfigID = 12, Type = "Core", Key = "CloudServer", Value = "wss://cloud.example/", ValueType = Configuration.CfgValueType.Internal });
+            Config.AddConfig(new Configuration() { ConfigID = 13, Type = "Core", Key = "SendDiagnoseAndUsageData", Value = "1", ValueType = Configuration.CfgValueType.TrueFalse });
 
             // Email SMTP
-            Config.AddConfig(new Configuration() { ConfigID = 20, Type = "CoreSmtp", Key = "KeyEmailSmtpFromEmail", Value = "", ValueType = Configuration.CfgValueType.String });
-            Config.AddConfig(new Configuration() { ConfigID = 21, Type = "CoreSmtp", Key = "KeyEmailSmtpUrl", Value = "", ValueType = Configuration.CfgValueType.String });
-            Config.AddConfig(new Configuration() { ConfigID = 22, Type = "CoreSmtp", Key = "KeyEmailSmtpUser", Value = "", ValueType = Configuration.CfgValueType.String });
-            Config.AddConfig(new Configuration() { ConfigID = 23, Type = "CoreSmtp", Key = "KeyEmailSmtpPass", Value = "", ValueType = Configuration.CfgValueType.String });
-            Config.AddConfig(new Configuration() { ConfigID = 24, Type = "CoreSmtp", Key = "KeyEmailSmtpPort", Value = "587", ValueType = Configuration.CfgValueType.String });
-            Config.AddConfig(new Configuration() { ConfigID = 25, Type = "CoreSmtp", Key = "KeyEmailSmtpUseSSL", Value = "0", ValueType = Configuration.CfgValueType.Bool });
+            Config.AddConfig(new Configuration() { ConfigID = 20, Type = "CoreSmtp", Key = "KeyEmailSmtpFromEmail", Value = "", ValueType = Configuration.CfgValueType.Textfield });
+            Config.AddConfig(new Configuration() { ConfigID = 21, Type = "CoreSmtp", Key = "KeyEmailSmtpUrl", Value = "", ValueType = Configuration.CfgValueType.Textfield });
+            Config.AddConfig(new Configuration() { ConfigID = 22, Type = "CoreSmtp", Key = "KeyEmailSmtpUser", Value = "", ValueType = Configuration.CfgValueType.Textfield });
+            Config.AddConfig(new Configuration() { ConfigID = 23, Type = "CoreSmtp", Key = "KeyEmailSmtpPass", Value = "", ValueType = Configuration.CfgValueType.Textfield });
+            Config.AddConfig(new Configuration() { ConfigID = 24, Type = "CoreSmtp", Key = "KeyEmailSmtpPort", Value = "587", ValueType = Configuration.CfgValueType.Textfield });
+            Config.AddConfig(new Configuration() { ConfigID = 25, Type = "CoreSmtp", Key = "KeyEmailSmtpUseSSL", Value = "0", ValueType = Configuration.CfgValueType.TrueFalse });
 
-            Config.AddConfig(new Configuration() { ConfigID = 29, Type = "Core", Key = "CloudCustomerID", Value = "", ValueType = Configuration.CfgValueType.Invisible });
+            Config.AddConfig(new Configuration() { ConfigID = 29, Type = "Core", Key = "CloudCustomerID", Value = "", ValueType = Configuration.CfgValueType.Internal });
 
-            Config.AddConfig(new Configuration() { ConfigID = 30, Type = "Core", Key = "LicCloud", Value = "", ValueType = Configuration.CfgValueType.Invisible });
-            Config.AddConfig(new Configuration() { ConfigID = 31, Type = "Core", Key = "LicPremium", Value = "", ValueType = Configuration.CfgValueType.Invisible });
-            Config.AddConfig(new Configuration() { ConfigID = 32, Type = "Core", Key = "LicLastCheck", Value = "", ValueType = Configuration.CfgValueType.Invisible });
+            Config.AddConfig(new Configuration() { ConfigID = 30, Type = "Core", Key = "LicCloud", Value = "", ValueType = Configuration.CfgValueType.Internal });
+            Config.AddConfig(new Configuration() { ConfigID = 31, Type = "Core", Key = "LicPremium", Value = "", ValueType = Configuration.CfgValueType.Internal });
+            Config.AddConfig(new Configuration() { ConfigID = 32, Type = "Core", Key = "LicLastCheck", Value = "", ValueType = Configuration.CfgValueType.Internal });
 
             //  Plugin: Sun
 
-            Config.AddConfig(new Configuration() { ConfigID = 203, Type = "Plugin.Sun", Key = "ConfigKeyTimezone", Value = "2", ValueType = Configuration.CfgValueType.String });
+            Config.AddConfig(new Configuration() { ConfigID = 203, Type = "Plugin.Sun", Key = "ConfigKeyTimezone", Value = "2", ValueType = Configuration.CfgValueType.Textfield });
             using (var scope = _serviceProvider.CreateScope())
             {
                 var userService = scope.ServiceProvider.GetRequiredService<IUserService>();
@@ -201,7 +201,7 @@ namespace Seltefen.Core.Service
                         if (ip.AddressFamily == AddressFamily.InterNetwork)
                         {
                             string ipConfig = $"{ip.ToString()}{":5111"}";
-                            Config.AddConfig(new Configuration() { ConfigID = 26, Type = "Core", Key = "CoreIP", Value = ipConfig, ValueType = Configuration.CfgValueType.String });
+                            Config.AddConfig(new Configuration() { ConfigID = 26, Type = "Core", Key = "CoreIP", Value = ipConfig, ValueType = Configuration.CfgValueType.Textfield });
                             ipFetched = true;
                             break;
                         }
@@ -210,7 +210,7 @@ namespace Seltefen.Core.Service
                 catch (Exception ew) { this.AddLog("Core init error", "IP-Adresse nicht auslesbar", ew.Message); }
                 if (!ipFetched)
                 {
-                    Config.AddConfig(new Configuration() { ConfigID = 26, Type = "Core", Key = "CoreIP", Value = "127.0.0.1:5111", ValueType = Configuration.CfgValueType.String });
+                    Config.AddConfig(new Configuration() { ConfigID = 26, Type = "Core", Key = "CoreIP", Value = "127.0.0.1:5111", ValueType = Configuration.CfgValueType.Textfield });
                 }
             }
             // The cloud is reinitialised only after the core config entries above have been added.
@@ -222,9 +222,9 @@ namespace Seltefen.Core.Service
             {
                 // The fixed IDs make repeated starts update these three widgets instead of adding
                 // new ones.
-                var itm = WidgetHelper.SaveOrUpdateWidget(coreDB, "c0b20953-8b7c-424e-a1b1-d459aa80c0d1", new Widget() { WidgetTemplateID = 50 });
-                var itm1 = WidgetHelper.SaveOrUpdateWidget(coreDB, "b23c2add-5b7a-4809-ad97-e680d99026c2", new Widget() { WidgetTemplateID = 21, Configs = WidgetHelper.CreateWidgetConfig(new Dictionary<int, string>()) });
-                var itm2 = WidgetHelper.SaveOrUpdateWidget(coreDB, "32c70648-01f2-47c7-837a-9998587bd8ec", new Widget() { WidgetTemplateID = 2 });
+                WidgetHelper.SaveOrUpdateWidget(coreDB, "c0b20953-8b7c-424e-a1b1-d459aa80c0d1", new Widget() { WidgetTemplateID = 50 });
+                WidgetHelper.SaveOrUpdateWidget(coreDB, "b23c2add-5b7a-4809-ad97-e680d99026c2", new Widget() { WidgetTemplateID = 21, Configs = WidgetHelper.CreateWidgetConfig(new Dictionary<int, string>()) });
+                WidgetHelper.SaveOrUpdateWidget(coreDB, "32c70648-01f2-47c7-837a-9998587bd8ec", new Widget() { WidgetTemplateID = 2 });
                 coreDB.SaveChanges();
             }
             // Plugins load after the defaults, users and widgets exist.

@@ -84,6 +84,14 @@ namespace Seltefen.Core.Service
             _db.SaveChanges();
         }
 
+        /// <summary>
+        /// A user without a stored hash (the seeded admin before the wizard) never matches.
+        /// </summary>
+        public bool TestPassword(AuthUser user, string password)
+        {
+            return !string.IsNullOrWhiteSpace(user.PasswordHash) && password != null && user.TestPassword(password);
+        }
+
         public AuthRole GetRoleByID(int ID)
         {
             return _db.AuthRoles.FirstOrDefault(x => x.AuthRoleID == ID);

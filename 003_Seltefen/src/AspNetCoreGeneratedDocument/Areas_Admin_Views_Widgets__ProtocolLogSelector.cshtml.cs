@@ -56,7 +56,6 @@ using Seltefen.Base;
 #line hidden
 
 #line 10 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-using Seltefen.Base.Interface;
 
 #line default
 #line hidden
@@ -68,19 +67,16 @@ using Seltefen.Base.Models;
 #line hidden
 
 #line 12 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-using Seltefen.Base.Models.Config;
 
 #line default
 #line hidden
 
 #line 13 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-using Seltefen.Base.Models.High;
 
 #line default
 #line hidden
 
 #line 14 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-using Seltefen.Base.Models.EMS;
 
 #line default
 #line hidden
@@ -92,7 +88,6 @@ using Seltefen.Base.Models.DB;
 #line hidden
 
 #line 16 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-using Seltefen.Base.Models.Content;
 
 #line default
 #line hidden
@@ -116,7 +111,6 @@ using Seltefen.Core.Service;
 #line hidden
 
 #line 21 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-using Seltefen.Core.Service.Template;
 
 #line default
 #line hidden

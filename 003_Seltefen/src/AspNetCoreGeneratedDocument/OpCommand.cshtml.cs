@@ -11,7 +11,6 @@ namespace AspNetCoreGeneratedDocument
     using Seltefen;
     using Seltefen.Base;
     using Seltefen.Web;
-    using Seltefen.Web.Services;
     using Seltefen.Web.Areas;
     using Seltefen.Base.Models;
     using Microsoft.AspNetCore.Mvc.TagHelpers;

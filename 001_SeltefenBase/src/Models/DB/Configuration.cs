@@ -60,6 +60,11 @@ namespace Seltefen.Base.Models.DB
             List = 2,
 
             Internal = 999,
+
+            /// <summary>
+            /// Per-device settings, which the settings page leaves out.
+            /// </summary>
+            Device = 1000,
         }
 
         public Configuration()

@@ -39,5 +39,13 @@ namespace Seltefen.Base.Models.Transfer
         /// </summary>
         public int DoCommand;
         public string ShowMessage = "";
+
+        /// <summary>
+        /// Values of DoCommand; 0 asks for nothing.
+        /// </summary>
+        public enum CommandsFromCloud
+        {
+            ShutdownConnection = 1
+        }
     }
 }

@@ -5,14 +5,11 @@ global using System.Runtime.InteropServices;
 global using System.Net;
 
 global using Seltefen.Base.Models;
-global using Seltefen.Base.Models.Files;
 global using Seltefen.Base.Models.Settings;
-global using Seltefen.Base.Models.Commands;
-global using Seltefen.Base.Models.Interfaces;
-global using Seltefen.Base.Models.Security;
 global using Seltefen.Base.Models.ViewModels;
 global using Seltefen.Base.Models.Transfer;
 global using Seltefen.Base.Models.Logics;
+global using Seltefen.Core;
 
 global using Microsoft.AspNetCore;
 global using Microsoft.AspNetCore.Hosting;
@@ -24,14 +21,7 @@ namespace Seltefen.Core
     /// The global usings above apply to every file in this project, so removing one can break files
     /// that never import that namespace themselves.
     /// </summary>
-    public class Program
+    public partial class Program
     {
-        /// <summary>
-        /// Main has an empty body, so running this program returns at once without building or
-        /// starting a web host.
-        /// </summary>
-        public static void Main(string[] args)
-        {
-        }
     }
 }

@@ -87,7 +87,7 @@ namespace Seltefen.Web.Controllers
             var ret = false;
             using (var coreDB = service.GetCoreDatabase())
             {
-                if (coreDB.Lvl1Entries.ToList().Count(x=>x.RoleIDs.Contains((int)SystemRoles.Guest)) > 0 && hasPremium())
+                if (coreDB.Lvl1Entries.ToList().Count(x=>x.RoleIDs.Contains((int)AuthRoleEnum.Guest)) > 0 && hasPremium())
                 {
                     ret = true;
                 }                

@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
-using Seltefen.Base.Models.FEGenerator;
 using Seltefen.Base.Models.DB;
 using System.Threading.Tasks;
-using Seltefen.Base.Services;
 using System;
 
 namespace Seltefen.Web.Controllers.Components

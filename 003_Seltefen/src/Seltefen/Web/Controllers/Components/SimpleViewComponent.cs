@@ -45,7 +45,7 @@ namespace Seltefen.Web.Controllers.Components
           // 2023-01-11 format for floats
           if (val != null)
           {
-            if (ct.NeededValueType == WidgetValueTypes.Float)
+            if (ct.NeededValueType == WidgetValueTypes.Decimal)
             {
               // Commas become dots before parsing so "3,5" and "3.5" both read as 3.5; the output
               // uses the current culture's separators.
@@ -58,7 +58,7 @@ namespace Seltefen.Web.Controllers.Components
           // 2023-02-28 for integers remove decimal digits
           if (val != null)
           {
-            if (ct.NeededValueType == WidgetValueTypes.Integer || ct.NeededValueType == WidgetValueTypes.Long || ct.NeededValueType == WidgetValueTypes.UInt32 || ct.NeededValueType == WidgetValueTypes.UInt16)
+            if (ct.NeededValueType == WidgetValueTypes.IntegerValue || ct.NeededValueType == WidgetValueTypes.Long || ct.NeededValueType == WidgetValueTypes.UInt32 || ct.NeededValueType == WidgetValueTypes.UInt16)
             {
               // Integer types may still arrive with decimals, e.g. "12,6" rounds to 13 and prints
               // as "13".

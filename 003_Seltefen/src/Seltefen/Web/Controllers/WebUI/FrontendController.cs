@@ -1,7 +1,6 @@
 using Seltefen.Base.Controllers;
 using Seltefen.Base.Models;
 using Seltefen.Base.Models.DB;
-using Seltefen.Base.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -1,7 +1,5 @@
 using Seltefen.Base.Controllers;
 using Seltefen.Base.Models.DB;
-using Seltefen.Base.Models.FEGenerator;
-using Seltefen.Base.Services;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using System;

@@ -1,5 +1,6 @@
 using Seltefen.Base.Interfaces;
 using Seltefen.Base.Models.DB;
+using Seltefen.Web.Models;
 using Seltefen.Web.ViewModels;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authorization;
@@ -43,6 +44,7 @@ namespace Seltefen.Web.Controllers.Wizards
                 AuthUser user = _userService.GetUserByID(1);
                 user.Username = wizard.Username;
                 user.SetNewPassword(wizard.Password);
+                user.State = AuthUserStatus.Active;
                 _userService.SaveUser(user);
                 _seltefenService.Config.SaveConfig(ConfigVars.SendUsageStats, wizard.SendUsageData ? "1" : "0", "0");
 

@@ -24,7 +24,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             List<Configuration> cfgs = new List<Configuration>();
             using (var db = service.GetCoreDatabase())
             {
-                cfgs = db.Configurations.Where(x=> x.ValueType != ConfigValueTypes.DEVICE).OrderBy(x => x.Type).ThenBy(x => x.DeviceID).ThenBy(x => x.Key).ToList();
+                cfgs = db.Configurations.Where(x=> x.ValueType != Configuration.CfgValueType.Device).OrderBy(x => x.Type).ThenBy(x => x.DeviceID).ThenBy(x => x.Key).ToList();
             }
             return View(cfgs);
         }

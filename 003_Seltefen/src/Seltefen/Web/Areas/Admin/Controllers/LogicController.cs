@@ -12,9 +12,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Linq;
 using System.Text;
-using static Seltefen.Base.Energy.EnergyItem;
 using System.Data.Common;
-using Seltefen.Base.Logic.Commands;
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Mvc.ViewEngines;
 

@@ -70,7 +70,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 ctpl.LastValue = "false";
                 ctpl.LogicModes = LogicModes.MQTT_Command | LogicModes.MQTT_State | LogicModes.Internal;
                 ctpl.Name = wname;
-                ctpl.NeededValueType = WidgetValueTypes.Boolean_Value;
+                ctpl.NeededValueType = WidgetValueTypes.TrueOrFalse;
                 ctpl.NeededValueTypeDefinition = "";
                 ctpl.Type = "Core";
                 dbContext.CommandTemplates.Add(ctpl);

@@ -1,0 +1,7 @@
+namespace Seltefen.Base.Interfaces
+{
+    public interface IUDPService
+    {
+        void StartListener();
+    }
+}
