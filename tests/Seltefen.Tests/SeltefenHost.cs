@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
+using System.Text.RegularExpressions;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Seltefen.Base.Interfaces;
@@ -35,5 +36,33 @@ namespace Seltefen.Tests
         public ISeltefenService Service => Services.GetRequiredService<ISeltefenService>();
 
         public HttpClient Client() => CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+
+        public const string AdminPassword = "geheim123";
+
+        /// <summary>
+        /// A client signed in as the admin, whose password the first-run wizard sets.
+        /// </summary>
+        public async Task<HttpClient> AdminClient()
+        {
+            var client = Client();
+            var answer = await client.PostAsync("/Wizard/Initial", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["Username"] = "admin", ["Password"] = AdminPassword, ["SendUsageData"] = "false"
+            }));
+            Assert.Equal("/Wizard/CloudConnect", answer.Headers.Location?.OriginalString);
+            return client;
+        }
+
+        /// <summary>
+        /// Posts a form the way a browser does: the anti-forgery token is taken from the page that
+        /// holds the form.
+        /// </summary>
+        public static async Task<HttpResponseMessage> PostForm(HttpClient client, string formPage, string action, IEnumerable<KeyValuePair<string, string>> fields)
+        {
+            string page = await client.GetStringAsync(formPage);
+            var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"");
+            Assert.True(token.Success, "no anti-forgery token on " + formPage);
+            return await client.PostAsync(action, new FormUrlEncodedContent(fields.Append(new("__RequestVerificationToken", token.Groups[1].Value))));
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Net.WebSockets;
 using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.FileProviders;
 using Seltefen.Base.Controllers;
 using Seltefen.Base.Interfaces;
 using Seltefen.Core.Helper;
@@ -41,7 +42,7 @@ namespace Seltefen.Web
             services.AddControllersWithViews().AddViewLocalization().AddNewtonsoftJson();
         }
 
-        public void Configure(IApplicationBuilder app, ISeltefenService service, IUDPService udpService)
+        public void Configure(IApplicationBuilder app, IWebHostEnvironment env, ISeltefenService service, IUDPService udpService)
         {
             // A database uploaded in Admin > Home replaces the current one before anything opens it,
             // and downloaded plugins are unpacked before they are loaded.
@@ -53,6 +54,11 @@ namespace Seltefen.Web
             new PluginHelper(null).InstallDownloadedPlugins();
 
             app.UseStaticFiles();
+            app.UseStaticFiles(new StaticFileOptions
+            {
+                FileProvider = new PhysicalFileProvider(Path.Combine(env.ContentRootPath, "node_modules")),
+                RequestPath = "/lib"
+            });
             app.UseRouting();
             app.UseSession();
             app.UseAuthentication();
