@@ -1,4 +1,6 @@
 using System.Net.WebSockets;
+using System.Reflection;
+using Microsoft.AspNetCore.Mvc.ApplicationParts;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.FileProviders;
 using Seltefen.Base.Controllers;
@@ -19,6 +21,8 @@ namespace Seltefen.Web
 
         public void ConfigureServices(IServiceCollection services)
         {
+            // Downloaded plugins are unpacked before MVC and the start look for them.
+            new PluginHelper(null).InstallDownloadedPlugins();
             services.Configure<PluginsList>(Configuration.GetSection("PluginsList"));
             services.Configure<HostingRuntime>(Configuration.GetSection("HostingRuntime"));
 
@@ -39,19 +43,32 @@ namespace Seltefen.Web
             services.AddSession();
             services.AddHttpContextAccessor();
             services.AddLocalization();
-            services.AddControllersWithViews().AddViewLocalization().AddNewtonsoftJson();
+            services.AddControllersWithViews().AddViewLocalization().AddNewtonsoftJson().ConfigureApplicationPartManager(apm =>
+            {
+                // Controllers and compiled views that the enabled plugins bring (area "Adminplugin").
+                foreach (var info in new PluginHelper(null).GetAllPluginsWithState(false).Where(x => x.IsEnabled && x.IsLocal))
+                {
+                    try
+                    {
+                        var assembly = Assembly.LoadFrom(info.GetAssemblyFilename());
+                        foreach (var part in ApplicationPartFactory.GetApplicationPartFactory(assembly).GetApplicationParts(assembly)) apm.ApplicationParts.Add(part);
+                    }
+                    catch (Exception)
+                    {
+                        // Skipped here; LoadPlugins reports the failure.
+                    }
+                }
+            });
         }
 
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env, ISeltefenService service, IUDPService udpService)
         {
-            // A database uploaded in Admin > Home replaces the current one before anything opens it,
-            // and downloaded plugins are unpacked before they are loaded.
+            // A database uploaded in Admin > Home replaces the current one before anything opens it.
             if (File.Exists("DatabaseCore.db.restore"))
             {
                 SqliteConnection.ClearAllPools();
                 File.Move("DatabaseCore.db.restore", "DatabaseCore.db", true);
             }
-            new PluginHelper(null).InstallDownloadedPlugins();
 
             app.UseStaticFiles();
             app.UseStaticFiles(new StaticFileOptions
