@@ -289,7 +289,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                     //validate database
 
                     string strcmd = "SELECT * FROM Configurations".ToString();
-                    using (var conn = new SqliteConnection("Filename=" + fn + ";"))
+                    using (var conn = new SqliteConnection("Filename=" + fn + ";Pooling=False;"))
                     {
                         using (var command = new SqliteCommand(strcmd, conn))
                         {
