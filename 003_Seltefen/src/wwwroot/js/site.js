@@ -1,9 +1,10 @@
 // Shared client code of the Seltefen pages: sending commands, live widget updates over the
 // WebSocket, and relative times.
 
-// Sends a command to /api/Cmd (the links that Utils.CommandItemToJSUrl builds call this).
+// Sends a command to /api/Cmd (the links that Utils.CommandItemToJSUrl builds call this). It
+// returns nothing: a javascript: link whose code gives a value replaces the page with it.
 function sendCmd(type, command, value, deviceId, extraArgs) {
-    return $.ajax({
+    $.ajax({
         url: "/api/Cmd",
         type: "POST",
         contentType: "application/json",
@@ -11,16 +12,20 @@ function sendCmd(type, command, value, deviceId, extraArgs) {
     });
 }
 
-// Reloads the named widgets from /Frontend/RenderWidget into their .widgetidN boxes.
+// Reloads the named widgets from /Frontend/RenderWidget in place of their .widgetidN boxes.
 function UpdateWidgets(ids) {
-    $.each(ids, function (i, id) {
-        var box = $(".widgetid" + id).first();
-        if (box.length) {
-            $.get("/Frontend/RenderWidget", { id: id }, function (html) {
-                box.html(html);
-                formatRelativeTimes(box);
-            });
-        }
+    $.each(ids, function (i, id) { loadWidget(id); });
+}
+
+// Renders one widget again (args go to RenderWidget, e.g. a chart range or "loadimage").
+function loadWidget(id, args) {
+    if (!$(".widgetid" + id).length) return;
+    $.get("/Frontend/RenderWidget?" + $.param({ id: id, args: args || [] }, true), function (html) {
+        $(".widgetid" + id).each(function () {
+            var box = $($.parseHTML(html, document, true));
+            $(this).replaceWith(box);
+            formatRelativeTimes(box);
+        });
     });
 }
 

@@ -55,7 +55,7 @@ namespace Seltefen.Web.Controllers.Components
             //StepperCmdLnk is the command on post with the parameters
             ViewBag.StepperCmdLnk = Utils.CommandItemToJSUrl(ct, "' + value.toFixed(2) + '", jsNumber: false, otherPara: d);
             //State is set from the widget configuration
-            ViewBag.State = Convert.ToInt64(widget.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 3)?.Value);
+            ViewBag.State = Convert.ToDecimal(widget.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 3)?.Value, CultureInfo.InvariantCulture);
             //StepValue is the inital value of the widget form the configuration
             ViewBag.StepValue = widget.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 4).Value.Replace(",", "");
 

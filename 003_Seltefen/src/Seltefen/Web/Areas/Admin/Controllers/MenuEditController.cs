@@ -201,5 +201,48 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             }
             return Redirect((string)TempData["returnurl"]);
         }
+
+        // Placing widgets on a level-2 entry (edit mode of the page). The page service inserts the
+        // switched-on devices at the placeholder's Order as a list index, so the widgets of an entry
+        // keep the orders 0, 1, 2, ...
+        [HttpPost]
+        public IActionResult AddWidget(int lvl2id, int widgetid, int order)
+        {
+            using (IDBCoreContext ctx = service.GetCoreDatabase())
+            {
+                var record = ctx.Lvl2Entries.Include(i => i.Widgets).First(x => x.UIMenuLvl2EntryID == lvl2id);
+                var widgets = record.Widgets.OrderBy(x => x.Order).ToList();
+                var added = new Widget2UIMenu { Widget = ctx.Widgets.First(x => x.WidgetID == widgetid), RoleIDs = record.RoleIDs };
+                record.Widgets.Add(added);
+                widgets.Insert(Math.Clamp(order, 0, widgets.Count), added);
+                widgets.ForEach(x => x.Order = widgets.IndexOf(x));
+                ctx.SaveChanges();
+            }
+            return Content("ok");
+        }
+        [HttpPost]
+        public IActionResult OrderWidgets(int lvl2id, int[] ids)
+        {
+            using (IDBCoreContext ctx = service.GetCoreDatabase())
+            {
+                var widgets = ctx.Lvl2Entries.Include(i => i.Widgets).First(x => x.UIMenuLvl2EntryID == lvl2id).Widgets;
+                widgets.ForEach(x => x.Order = Array.IndexOf(ids, x.W2UIMID));
+                ctx.SaveChanges();
+            }
+            return Content("ok");
+        }
+        [HttpPost]
+        public IActionResult RemoveWidget(int id)
+        {
+            using (IDBCoreContext ctx = service.GetCoreDatabase())
+            {
+                var record = ctx.Lvl2Entries.Include(i => i.Widgets).First(x => x.Widgets.Any(w => w.W2UIMID == id));
+                ctx.Widget2UIMenus.Remove(record.Widgets.First(x => x.W2UIMID == id));
+                var widgets = record.Widgets.Where(x => x.W2UIMID != id).OrderBy(x => x.Order).ToList();
+                widgets.ForEach(x => x.Order = widgets.IndexOf(x));
+                ctx.SaveChanges();
+            }
+            return Content("ok");
+        }
     }
 }
