@@ -51,6 +51,8 @@ namespace Seltefen.Base.Helper
                         // Read through the getter, so a LastValueCache entry for ctpl's ID wins.
                         cBDTpl.LastValue = ctpl.LastValue;
                         cBDTpl.LastValueChanged = ctpl.LastValueChanged;
+                        // An unflushed cached value would hide this one and later overwrite it.
+                        CommandTemplate.LastValueCache.TryRemove(cBDTpl.CommandTemplateID, out _);
                     }
                 }
 

@@ -17,5 +17,6 @@ namespace Seltefen.Base.Interfaces
         List<LogicOpTriggerAlexa> GetAlexaAppliances();
         void OnAlexaCommand(TransferAlexaCommand cmd);
         Task<string> GetAlexaInfoResult(TransferAlexaInfoRequest req);
+        string OnWebApiEvent(string ID, string Value);
     }
 }

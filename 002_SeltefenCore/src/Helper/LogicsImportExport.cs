@@ -46,7 +46,7 @@ namespace Seltefen.Core.Helper
                                 // value.
                                 var usedCT = db.CommandTemplates.First(x => x.CommandTemplateID == int.Parse(prop.Value.ToString()));
                                 usedCT.GlobalUID = usedCT.GlobalUID ?? Guid.NewGuid().ToString();
-                                ic.Commands.Add(usedCT);
+                                if (!ic.Commands.Contains(usedCT)) ic.Commands.Add(usedCT);
                                 // The logic JSON now refers to the command by GlobalUID instead of
                                 // the local id, so Import can map it back to whatever id that
                                 // command gets on the target database.
