@@ -133,10 +133,13 @@ namespace Seltefen.Core.Service
             {
                 AuthToken = _service.Config.GetConfig(ConfigType, ConfigKeyCloudToken, "0").Value;
                 string wsUrl = _service.Config.GetConfig(ConfigType, ConfigKeyCloudServer, "0").Value;
+                // This link's own socket. A later StartConn (after a failed heartbeat) replaces the
+                // field while this loop may still be running; the loop keeps to its own socket.
+                ClientWebSocket ws = null;
 
                 try
                 {
-                    ws = new ClientWebSocket();
+                    ws = this.ws = new ClientWebSocket();
                     // An empty or malformed server URL throws here. The general catch below logs
                     // it and leaves the status showing the error.
                     Uri serverUri = new Uri(wsUrl);
@@ -419,10 +422,10 @@ namespace Seltefen.Core.Service
                     LastStatusText += " (Wiederholdung in ein paar Sekunden)";
                 }
                 // Clearing ws makes later sends and status checks treat the link as gone until the
-                // next StartConn.
-                if (ws != null)
+                // next StartConn, unless a newer link has taken its place.
+                if (ws != null && this.ws == ws)
                 {
-                    ws = null;
+                    this.ws = null;
                 }
             }
         }

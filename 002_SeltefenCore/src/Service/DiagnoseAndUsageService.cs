@@ -77,7 +77,7 @@ public class DiagnoseAndUsageService: IDiagnoseAndUsageService
 
                     // Informations to send
                     var _seconds = Convert.ToInt64(DateTimeOffset.UtcNow.Subtract(StartLoggingAt).TotalSeconds);
-                    var url = "https://cloud.seltefen.example/api/Analyse/send?MeasureTimeSeconds=" + _seconds + "&Version=" + _Version + "&Arch=" +   _Runtime;
+                    var url = _coreContext.Configurations.FirstOrDefault(x => x.ConfigID == 12).Value.Replace(@"wss://", "https://").Replace(@"ws://", "http://") + "api/Analyse/send?MeasureTimeSeconds=" + _seconds + "&Version=" + _Version + "&Arch=" +   _Runtime;
 
                     // On a failed status the data is kept and resent with a longer time window on
                     // the next call; network exceptions propagate to the caller.

@@ -129,6 +129,8 @@ namespace Seltefen.Core.Service
                 // The hosting runtime name is exposed in the status information.
                 this.StatusInformations["Runtime"] = this._hcfg.Value?.Runtime;
             }
+            // The version that the cloud link and the usage data report.
+            this.StatusInformations["Version"] = typeof(SeltefenService).Assembly.GetCustomAttribute<AssemblyFileVersionAttribute>()?.Version;
             this.LastInitalized = DateTime.UtcNow;
             this._websocketCollection = websocketCollection;
             this.PluginsLoaded = new List<PluginBase>();

@@ -134,7 +134,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             if (string.IsNullOrWhiteSpace(version))
                 version = getVersion();
 
-            Task<string> res = client.GetStringAsync("https://cloud.seltefen.com/api/Update/GetVersion?installedversion=" + version + "&runtime=" + _hcfg.Value.Runtime);
+            Task<string> res = client.GetStringAsync(PluginController.CloudURL(service) + "api/Update/GetVersion?installedversion=" + version + "&runtime=" + _hcfg.Value.Runtime);
             string s = await res;
             s = s.Replace("\"", "");
 
@@ -157,21 +157,21 @@ namespace Seltefen.Web.Areas.Admin.Controllers
 
             var PH = new PluginHelper(service);
             var plugins = PH.GetAllPluginsWithState(true);
-            await PluginController.Check4OnlinePlugin(getVersion(), _hcfg.Value.Runtime, plugins);
+            await PluginController.Check4OnlinePlugin(service, getVersion(), _hcfg.Value.Runtime, plugins);
 
             foreach (var p in plugins)
             {
                 if (p.IsEnabled)
                 {
                     progress = "Downloade " + p.AssemblyName + "...";
-                    var file = PluginController.DownloadPlugin(p.AssemblyName, p.OnlineAssemblyVersion ?? p.LocalAssemblyVersion, true);
+                    var file = PluginController.DownloadPlugin(service, p.AssemblyName, p.OnlineAssemblyVersion ?? p.LocalAssemblyVersion, true);
                     await Task.Delay(1000);
                 }
             }
 
             progress = "Downloade Seltefen ...";
             var httpclient = new HttpClient();
-            using (var response = httpclient.GetAsync("https://cloud.seltefen.com/api/Update/download?runtime=" + _hcfg.Value.Runtime, HttpCompletionOption.ResponseHeadersRead).Result)
+            using (var response = httpclient.GetAsync(PluginController.CloudURL(service) + "api/Update/download?runtime=" + _hcfg.Value.Runtime, HttpCompletionOption.ResponseHeadersRead).Result)
             {
                 response.EnsureSuccessStatusCode();
 

@@ -44,7 +44,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 if (fetchplugins==1)
                 {
                     var version = getVersion(typeof(Startup));
-                    await Check4OnlinePlugin(version, _hcfg.Value.Runtime, libs);
+                    await Check4OnlinePlugin(_service, version, _hcfg.Value.Runtime, libs);
                 }
             }
             catch (Exception ex)
@@ -70,14 +70,19 @@ namespace Seltefen.Web.Areas.Admin.Controllers
         }
         public IActionResult Downloadplugin(string an,string av)
         {
-            string status=DownloadPlugin(an, av, false);
+            string status=DownloadPlugin(_service, an, av, false);
             if (status!=null)
             {
                 TempData["error"] = status;
             }
             return RedirectToAction("Index", new { fetchplugins = 1 });
         }
-        public static string DownloadPlugin(string an, string av,bool download4coreupdate=false)
+        /// <summary>
+        /// The cloud's REST address: config 12 (CloudServer) with wss/ws turned into https/http, as AuthService does.
+        /// </summary>
+        public static string CloudURL(ISeltefenService service) => service.Config.GetConfig(12).Value.Replace(@"wss://", "https://").Replace(@"ws://", "http://");
+
+        public static string DownloadPlugin(ISeltefenService service, string an, string av,bool download4coreupdate=false)
         {
             try
             {
@@ -95,7 +100,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                     {
                         throw new ArgumentException("Ungültiger Pluginname", nameof(an));
                     }
-                    client.DownloadFile("https://cloud.vendor.example/api/Update/DownloadPlugin?name=" + Uri.EscapeDataString(an) + "&version=" + Uri.EscapeDataString(av ?? string.Empty), target);
+                    client.DownloadFile(CloudURL(service) + "api/Update/DownloadPlugin?name=" + Uri.EscapeDataString(an) + "&version=" + Uri.EscapeDataString(av ?? string.Empty), target);
                     PluginHelper _ph = new PluginHelper(null);
                     _ph.EnablePlugins(new List<string> { an }, true);
                 }
@@ -106,12 +111,12 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             }
             return null;
         }
-        public static async Task Check4OnlinePlugin(string version, string runtime, List<PluginInfo> libs)
+        public static async Task Check4OnlinePlugin(ISeltefenService service, string version, string runtime, List<PluginInfo> libs)
         {
             using (var client = new HttpClient())
             {
                 client.DefaultRequestHeaders.Accept.Clear();
-                var url2checkUpdate = "https://cloud.vendor.example/api/Update/GetPlugins?installedversion=" + version + "&runtime=" + runtime;
+                var url2checkUpdate = CloudURL(service) + "api/Update/GetPlugins?installedversion=" + version + "&runtime=" + runtime;
                 var content = await client.GetStringAsync(url2checkUpdate);
                 var pluginsResponse = content;
                 var arrayPlugins = JsonConvert.DeserializeObject<JArray>(pluginsResponse);
