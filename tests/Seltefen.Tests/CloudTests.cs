@@ -62,6 +62,9 @@ namespace Seltefen.Tests
         /// <summary>A tick of the heartbeat timer: it opens the link when it is down, else sends a heartbeat.</summary>
         public static void Tick(SeltefenHost host) => ((CloudService)host.Service.Cloud).OnHeartbeatTimer(null);
 
+        /// <summary>The link state as Admin Home shows it (its Laststate answer while no restart is pending).</summary>
+        public static string State(SeltefenHost host) => host.Service.Cloud.GetStatus() + " " + host.Service.Cloud.GetStatusFromCloud();
+
         public static async Task Until(Func<Task<bool>> done, int seconds = 20)
         {
             for (int i = 0; i < seconds * 5 && !await done(); i++) await Task.Delay(200);
@@ -149,9 +152,6 @@ namespace Seltefen.Tests
 
         public async Task DisposeAsync()
         {
-            // The last-value cache is static: every host's timer flushes it into the database of
-            // the current working directory, which may be the next test's half-made one.
-            CommandTemplate.LastValueCache.Clear();
             Host.Dispose();
             await Cloud.DisposeAsync();
         }
@@ -175,8 +175,8 @@ namespace Seltefen.Tests
             Assert.Equal(Cloud.Token, (string)status["Token"]);
             Assert.Equal("1.0.0.0", (string)status["StatusInformations"]["Version"]);
             Cloud.Tick(f.Host);
-            await Cloud.Until(async () => (await f.Admin.GetStringAsync("/Admin/Home/Laststate")).StartsWith("Verbunden (Heartbeat "));
-            Assert.EndsWith(" mit 1 Clients) Cloud-Stand-in: Kunde 42", await f.Admin.GetStringAsync("/Admin/Home/Laststate"));
+            await Cloud.Until(async () => Cloud.State(f.Host).StartsWith("Verbunden (Heartbeat "));
+            Assert.EndsWith(" mit 1 Clients) Cloud-Stand-in: Kunde 42", Cloud.State(f.Host));
 
             await cloud.App("TransferCommandItem", new { cmd = new { Type = "Core", Command = "Fenster", Value = "offen" } });
             await Cloud.Until(async () => (await cloud.Received("TransferUpdateWidgetIDs")).Count == 1);
@@ -184,7 +184,7 @@ namespace Seltefen.Tests
 
             await cloud.Http.PostAsync("/app/clients?count=0", null);
             Cloud.Tick(f.Host);
-            await Cloud.Until(async () => (await f.Admin.GetStringAsync("/Admin/Home/Laststate")).Contains(" mit 0 Clients)"));
+            await Cloud.Until(async () => Cloud.State(f.Host).Contains(" mit 0 Clients)"));
             await cloud.App("TransferCommandItem", new { cmd = new { Type = "Core", Command = "Fenster", Value = "zu" } });
             await Cloud.Until(async () => f.Logged("Fenster", "zu"));
             await Task.Delay(500);
@@ -282,7 +282,7 @@ namespace Seltefen.Tests
             await Cloud.Until(async () => (int)(await cloud.Status())["Connections"] > connections);
             await cloud.Http.PostAsync("/app/heartbeats?answer=true", null);
             Cloud.Tick(host);
-            await Cloud.Until(async () => (await admin.GetStringAsync("/Admin/Home/Laststate")).StartsWith("Verbunden (Heartbeat "));
+            await Cloud.Until(async () => Cloud.State(host).StartsWith("Verbunden (Heartbeat "));
             Assert.True((bool)(await cloud.Status())["Connected"]);
 
             // The cloud can switch the link off for good.
@@ -290,7 +290,7 @@ namespace Seltefen.Tests
             await Cloud.Until(async () => host.Service.Config.GetConfig(10).Value == "0" && !(bool)(await cloud.Status())["Connected"]);
             connections = (int)(await cloud.Status())["Connections"];
             Cloud.Tick(host);
-            await Cloud.Until(async () => await admin.GetStringAsync("/Admin/Home/Laststate") == "Cloudanbindung deaktiviert Konto gesperrt");
+            await Cloud.Until(async () => Cloud.State(host) == "Cloudanbindung deaktiviert Konto gesperrt");
             Assert.Equal(connections, (int)(await cloud.Status())["Connections"]);
         }
 

@@ -22,7 +22,6 @@ namespace Seltefen.Tests
         /// </summary>
         static List<Widget> PlaceWidgetOfEveryTemplate(SeltefenHost host, string switchValue)
         {
-            CommandTemplate.LastValueCache.Clear();
             using var db = host.Service.GetCoreDatabase();
             db.CommandTemplates.Add(new CommandTemplate { Name = "Licht", Type = "Core", Command = "licht", LastValue = switchValue });
             db.CommandTemplates.Add(new CommandTemplate { Name = "Stufe", Type = "Core", Command = "stufe", NeededValueType = WidgetValueTypes.IntegerValue, LastValue = "2" });

@@ -71,12 +71,6 @@ namespace Seltefen.Tests
             Assert.Equal(expected, Value(host, type, cmd));
         }
 
-        static SeltefenHost NewHost(string dir = null)
-        {
-            // The last-value cache is static and outlives earlier hosts in this process.
-            CommandTemplate.LastValueCache.Clear();
-            return new SeltefenHost(dir);
-        }
 
         static Task<HttpResponseMessage> PostJson(HttpClient client, string url, object body) =>
             client.PostAsync(url, new StringContent(body.ToString(), Encoding.UTF8, "application/json"));
@@ -84,7 +78,7 @@ namespace Seltefen.Tests
         [Fact]
         public async Task LogicSavedFromTheEditorRunsOnAPostedCommand()
         {
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             var admin = await host.AdminClient();
             int a = Template(host, "Test", "A", WidgetValueTypes.TrueOrFalse);
             int b = Template(host, "Test", "B", WidgetValueTypes.TrueOrFalse);
@@ -112,7 +106,7 @@ namespace Seltefen.Tests
         [Fact]
         public async Task LogicIsSwitchedByItsCommandAndBySwitchEnabled()
         {
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             var admin = await host.AdminClient();
             SaveLogic(host, new Graph().Op("op1", "OpTriggerWebAPI", new { customWebapiID = "w" }));
             var logics = (LogicsService)host.Service.LogicsService;
@@ -130,7 +124,7 @@ namespace Seltefen.Tests
         [Fact]
         public async Task WebApiActionStartsItsTrigger()
         {
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             int r = Template(host, "T", "R");
             SaveLogic(host, new Graph()
                 .Op("op1", "OpTriggerWebAPI", new { customWebapiID = "garage" })
@@ -147,7 +141,7 @@ namespace Seltefen.Tests
         public async Task ExportedLogicImportsIntoAFreshHost()
         {
             string export;
-            using (var first = NewHost())
+            using (var first = new SeltefenHost())
             {
                 var admin = await first.AdminClient();
                 int a = Template(first, "Test", "A");
@@ -163,7 +157,7 @@ namespace Seltefen.Tests
                 export = await answer.Content.ReadAsStringAsync();
             }
 
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             var client = await host.AdminClient();
             int other = Template(host, "Test", "anderes");
             var upload = new MultipartFormDataContent { { new StringContent(export), "file", "L.json" } };
@@ -186,7 +180,7 @@ namespace Seltefen.Tests
         [Fact]
         public async Task EveryOperatorPanelRendersAsAFragment()
         {
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             var admin = await host.AdminClient();
             Template(host, "Test", "A");
             string[] types = { "OpTriggerCommand", "OpTriggerPointInTime", "OpTriggerTimeInterval", "OpTriggerWebAPI", "OpTriggerAlexa", "OpTriggerAlexaInfo", "OpTriggerGeoFence",
@@ -207,7 +201,7 @@ namespace Seltefen.Tests
         [Fact]
         public async Task TriggerOutputsFollowMatchAndCommandsRunOncePerRun()
         {
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             int hi = Template(host, "T", "hoch"), lo = Template(host, "T", "tief"), r = Template(host, "T", "R");
             SaveLogic(host, new Graph()
                 .Op("t1", "OpTriggerCommand", new { customNtype = "T", customNcmd = "A", customNvt = "Decimal", customPickerOp = ">>", customPickerValB = "5" }, "output_1", "output_2")
@@ -234,7 +228,7 @@ namespace Seltefen.Tests
         [Fact]
         public async Task FiltersChooseTheirOutputAndValue()
         {
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             var logics = (LogicsService)host.Service.LogicsService;
             Task<Tuple<bool, List<string>, string>> Run(LogicOp op, string input) => logics.ExamineOp(op, null, input);
             LogicOpFilterCondition Cond(string op, string val, string path = null) =>
@@ -282,7 +276,7 @@ namespace Seltefen.Tests
         [Fact]
         public async Task TimeTriggersMatchTheirTicks()
         {
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             int p = Template(host, "T", "pit"), i = Template(host, "T", "iv");
             SaveLogic(host, new Graph()
                 .Op("pit", "OpTriggerPointInTime", new { customTimes = "05:30;08:00:00;08:10;20:30", customMonths = new[] { 12 }, customWeekdays = new[] { 1 }, customDays = new[] { 20 } })
@@ -315,7 +309,7 @@ namespace Seltefen.Tests
         [Fact]
         public async Task SshOperatorRunsItsCommandOnTheHost()
         {
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             string marker = Path.Combine(Path.GetTempPath(), "seltefen-ssh-" + Guid.NewGuid().ToString("N"));
             await ((LogicsService)host.Service.LogicsService).ExamineOp(new LogicOpCommandSSH { customType = "OpCommandSSH", customHostIP = "127.0.0.1", customhostUser = SshUser, customhostPass = SshPassword, customhostCmd = "touch " + marker });
             Assert.True(File.Exists(marker), $"needs sshd on 127.0.0.1:22 and the user {SshUser} (.ci/run)");
@@ -355,7 +349,7 @@ namespace Seltefen.Tests
         [Fact]
         public async Task CommandOperatorsReachRealServersAndTheLog()
         {
-            using var host = NewHost();
+            using var host = new SeltefenHost();
             var logics = (LogicsService)host.Service.LogicsService;
             string dir = Directory.CreateTempSubdirectory("seltefen-logic").FullName;
 

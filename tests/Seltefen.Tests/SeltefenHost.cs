@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Seltefen.Base.Interfaces;
+using Seltefen.Base.Models.DB;
 using Seltefen.Core;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,8 +28,11 @@ namespace Seltefen.Tests
 
         protected override IHost CreateHost(IHostBuilder builder)
         {
-            // Pooled SQLite connections are keyed by the relative file name, not the directory.
+            // Pooled SQLite connections are keyed by the relative file name, not the directory; the
+            // last-value cache is static, and earlier hosts' timers flush it into the current
+            // working directory's database.
             SqliteConnection.ClearAllPools();
+            CommandTemplate.LastValueCache.Clear();
             Directory.SetCurrentDirectory(WorkDir);
             return base.CreateHost(builder);
         }
