@@ -104,48 +104,30 @@ namespace Seltefen.Tests
                 db.SaveChanges();
             }
             var logics = Host.Service.LogicsService;
-            logics.SaveLogic(new LogicEntry { LogicName = "Cloud", Enabled = true, Data = Graph(new()
-            {
-                ["alexa"] = ("OpTriggerAlexa", 3, new { customAlexaFriendlyName = "Licht", customAlexaFriendlyDescription = "Flur" }),
-                ["on"] = ("OpCommand", 1, new { customNtype = "Core", customNcmd = "Licht", customPickerValA = "ein" }),
-                ["off"] = ("OpCommand", 1, new { customNtype = "Core", customNcmd = "Licht", customPickerValA = "aus" }),
-                ["dim"] = ("OpCommand", 1, new { customNtype = "Core", customNcmd = "Dimmer", customPickerUseInputValue = true }),
-                ["info"] = ("OpTriggerAlexaInfo", 1, new { customPickerAlexaIntent = "Temperatur" }),
-                ["text"] = ("OpCommandText", 1, new { customText = "Es sind" }),
-                ["temp"] = ("OpCommandGetLastValue", 1, new { customNtype = "Core", customNcmd = "Temp" }),
-                ["geo"] = ("OpTriggerGeoFence", 2, new { customGeoUser = "1" }),
-                ["home"] = ("OpCommand", 1, new { customNtype = "Core", customNcmd = "Anwesend", customPickerValA = "ja" }),
-                ["bell"] = ("OpTriggerCommand", 2, new { customNtype = "Core", customNcmd = "Klingel", customPickerUseOutputValue = true }),
-                ["push"] = ("OpCommandPush", 3, new { customPushRecipient = "1", customPushTitel = "Es klingelt", customPushContent = "Öffnen?", customPushSelection1 = "Ja", customPushSelection2 = "Nein" }),
-                ["door"] = ("OpCommand", 1, new { customNtype = "Core", customNcmd = "Tuer", customPickerValA = "auf" }),
-            }, "alexa.output_1>on", "alexa.output_2>off", "alexa.output_3>dim", "info.output_1>text", "text.output_1>temp",
-               "geo.output_1>home", "bell.output_1>push", "push.output_1>door") });
-            logics.SaveLogic(new LogicEntry { LogicName = "Aus", Enabled = false, Data = Graph(new() { ["alexa"] = ("OpTriggerAlexa", 3, new { customAlexaFriendlyName = "Radio" }) }) });
+            var o3 = new[] { "output_1", "output_2", "output_3" };
+            var cloudLogic = new Graph()
+                .Op("alexa", "OpTriggerAlexa", new { customAlexaFriendlyName = "Licht", customAlexaFriendlyDescription = "Flur" }, o3)
+                .Op("on", "OpCommand", new { customNtype = "Core", customNcmd = "Licht", customPickerValA = "ein" })
+                .Op("off", "OpCommand", new { customNtype = "Core", customNcmd = "Licht", customPickerValA = "aus" })
+                .Op("dim", "OpCommand", new { customNtype = "Core", customNcmd = "Dimmer", customPickerUseInputValue = true })
+                .Op("info", "OpTriggerAlexaInfo", new { customPickerAlexaIntent = "Temperatur" })
+                .Op("text", "OpCommandText", new { customText = "Es sind" })
+                .Op("temp", "OpCommandGetLastValue", new { customNtype = "Core", customNcmd = "Temp" })
+                .Op("geo", "OpTriggerGeoFence", new { customGeoUser = "1" }, "output_1", "output_2")
+                .Op("home", "OpCommand", new { customNtype = "Core", customNcmd = "Anwesend", customPickerValA = "ja" })
+                .Op("bell", "OpTriggerCommand", new { customNtype = "Core", customNcmd = "Klingel", customPickerUseOutputValue = true }, "output_1", "output_2")
+                .Op("push", "OpCommandPush", new { customPushRecipient = "1", customPushTitel = "Es klingelt", customPushContent = "Öffnen?", customPushSelection1 = "Ja", customPushSelection2 = "Nein" }, o3)
+                .Op("door", "OpCommand", new { customNtype = "Core", customNcmd = "Tuer", customPickerValA = "auf" })
+                .Link("alexa", "output_1", "on").Link("alexa", "output_2", "off").Link("alexa", "output_3", "dim")
+                .Link("info", "output_1", "text").Link("text", "output_1", "temp")
+                .Link("geo", "output_1", "home").Link("bell", "output_1", "push").Link("push", "output_1", "door");
+            logics.SaveLogic(new LogicEntry { LogicName = "Cloud", Enabled = true, Data = cloudLogic.Json.ToString() });
+            logics.SaveLogic(new LogicEntry { LogicName = "Aus", Enabled = false, Data = new Graph().Op("alexa", "OpTriggerAlexa", new { customAlexaFriendlyName = "Radio" }, o3).Json.ToString() });
 
             Host.Service.Config.SaveConfig(11, Cloud.Token);
             Cloud.Use(Host);
             Cloud.Tick(Host);
             await Cloud.Until(async () => (bool)(await Cloud.Status())["Connected"]);
-        }
-
-        /// <summary>A logic as the editor saves it: operators (type, outputs, custom fields) and links "from.output>to".</summary>
-        static string Graph(Dictionary<string, (string type, int outputs, object custom)> ops, params string[] links)
-        {
-            var operators = new JObject();
-            foreach (var (key, (type, outputs, custom)) in ops)
-            {
-                var op = JObject.FromObject(custom);
-                op["customType"] = type;
-                op["properties"] = JObject.FromObject(new { title = key, inputs = new { input_1 = new { } }, outputs = Enumerable.Range(1, outputs).ToDictionary(i => "output_" + i, i => new { }) });
-                operators[key] = op;
-            }
-            var linkObjects = new JObject();
-            for (int i = 0; i < links.Length; i++)
-            {
-                var p = links[i].Split('.', '>');
-                linkObjects["l" + i] = JObject.FromObject(new { fromOperator = p[0], fromConnector = p[1], toOperator = p[2], toConnector = "input_1" });
-            }
-            return new JObject { ["operators"] = operators, ["links"] = linkObjects }.ToString();
         }
 
         public bool Logged(string command, string value) => Host.Service.LastLogs?.ToArray().Any(l => l.Count > 3 && l[2] == command && l[3] == value) == true;
