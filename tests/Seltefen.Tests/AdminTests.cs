@@ -1,5 +1,6 @@
 using System.Net;
 using HtmlAgilityPack;
+using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Seltefen.Base.Models;
 using Seltefen.Base.Models.DB;
@@ -185,6 +186,13 @@ namespace Seltefen.Tests
             byte[] backup = await client.GetByteArrayAsync("/Admin/Home/DBBackup");
             Assert.Equal("SQLite format 3", System.Text.Encoding.ASCII.GetString(backup, 0, 15));
             host.Service.Config.SaveConfig(24, "2525");
+            // A second backup holds the change.
+            File.WriteAllBytes(Path.Combine(host.WorkDir, "zweite.db"), await client.GetByteArrayAsync("/Admin/Home/DBBackup"));
+            using (var copy = new SqliteConnection("Data Source=" + Path.Combine(host.WorkDir, "zweite.db") + ";Pooling=False;"))
+            {
+                copy.Open();
+                Assert.Equal("2525", new SqliteCommand("SELECT Value FROM Configurations WHERE ConfigID = 24", copy).ExecuteScalar());
+            }
 
             async Task<string> Restore(byte[] file)
             {

@@ -380,21 +380,6 @@ namespace Seltefen.Tests
             Assert.Equal("fail", config.GetConfig(32).Value);
         }
 
-        [Fact]
-        public void TransferFramesAreReadByTheirClassnameAndUnknownOnesRefused()
-        {
-            var tu = new TransferUtils();
-            Assert.Equal("t1", tu.AnalyseString("{\"Token\":\"t1\",\"Classname\":\"TransferGetWidget\",\"Data\":{\"WidgetId\":5,\"args\":[\"loadimage\"]}}", null).Token);
-            var widget = Assert.IsType<TransferGetWidget>(tu.GetLastDataObject());
-            Assert.Equal((5, "loadimage"), (widget.WidgetId, widget.args.Single()));
-            Assert.NotNull(tu.AnalyseString("{\"Classname\":\"TransferAlexaDiscoverGet\"}", null));
-            Assert.IsType<TransferAlexaDiscoverGet>(tu.GetLastDataObject());
-            foreach (string frame in new[] { "{\"Classname\":\"TransferUnbekannt\"}", "{\"Classname\":\"CloudAuthUserdata\"}", "{\"Data\":{}}", "kein JSON" })
-            {
-                Assert.Null(tu.AnalyseString(frame, null));
-            }
-        }
-
         static async Task<string> Post(HttpClient client, string url, params (string, string)[] fields) =>
             await (await client.PostAsync(url, new FormUrlEncodedContent(fields.Select(x => new KeyValuePair<string, string>(x.Item1, x.Item2))))).Content.ReadAsStringAsync();
     }

@@ -140,6 +140,7 @@ namespace Seltefen.Tests
             Assert.Contains("\"data\":[]", chart);
             string next = await client.GetStringAsync($"/Frontend/RenderWidget?id={Id(w, 105)}&args=1");
             Assert.DoesNotContain("<td>Temperatur</td>", next);
+            Assert.Contains("<td>Temperatur</td>", await client.GetStringAsync($"/Frontend/RenderWidget?id={Id(w, 105)}"));
 
             // The last commands widget lists what was sent.
             await client.PostAsync("/api/Cmd", new StringContent("{\"Type\":\"Core\",\"Command\":\"irgendwas\",\"Value\":\"7\"}", Encoding.UTF8, "application/json"));
@@ -200,7 +201,6 @@ namespace Seltefen.Tests
             var client = await host.AdminClient();
             string page = await client.GetStringAsync("/?editmode=1");
             Assert.Contains("/Admin/MenuEdit/EditLvl2/1?lvl1id=1&amp;returnurl=%2FFrontend%2FIndex%2F1", page);
-            Assert.Contains("/Admin/MenuEdit/DeleteLvl2/2?returnurl=%2FFrontend%2FIndex%2F1", page);
             Assert.Contains("0x verwendet", page);
 
             // Place the three seeded widgets on "Infos": 50, then 2 before it, then 21 between.
@@ -246,6 +246,10 @@ namespace Seltefen.Tests
             }
             Assert.Contains("col-xs-12", await client.GetStringAsync("/"));
             Assert.Contains("Allgemein", await client.GetStringAsync("/Admin/MenuEdit/EditLvl1/1?returnurl=%2F"));
+
+            // The entry's edit page deletes it and leads back to the page it was opened from.
+            Assert.Contains("/Admin/MenuEdit/DeleteLvl2/2\"", await client.GetStringAsync("/Admin/MenuEdit/EditLvl2/2?lvl1id=1&returnurl=%2FFrontend%2FIndex%2F1"));
+            Assert.Equal("/Frontend/Index/1", (await client.GetAsync("/Admin/MenuEdit/DeleteLvl2/2")).Headers.Location.OriginalString);
         }
 
         [Fact]

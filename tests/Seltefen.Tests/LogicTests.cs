@@ -75,6 +75,13 @@ namespace Seltefen.Tests
 
             var again = await PostJson(admin, "/Admin/Logic/Save", new JObject { ["LogicID"] = 1, ["LogicEnabled"] = true, ["LogicName"] = "A schaltet B", ["graph"] = g.Json });
             Assert.Contains("Daten wurden gespeichert", await again.Content.ReadAsStringAsync());
+
+            // A deleted logic no longer answers.
+            await admin.GetAsync("/Admin/Logic/Delete/1");
+            Send(host, "Test", "B", "false");
+            await host.Client().PostAsync("/api/Cmd", new StringContent("{\"Type\":\"Test\",\"Command\":\"A\",\"Value\":\"true\"}", Encoding.UTF8, "application/json"));
+            await Task.Delay(500);
+            Assert.Equal("false", Value(host, "Test", "B"));
         }
 
         [Fact]

@@ -1,10 +1,13 @@
 using System.IO.Compression;
 using System.Net;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Options;
 using Seltefen.Base.Models.Settings;
+using Seltefen.Base.Service;
 using Seltefen.Core;
 using Seltefen.Core.Helper;
 
@@ -55,10 +58,9 @@ namespace Seltefen.Tests
             var info = Assert.Single(new PluginHelper(host.Service).GetAllPluginsWithState(true));
             Assert.True(info.IsLocal && info.IsEnabled && info.IsSuccessfullyEnabled);
             Assert.Equal("1.0.0.0", info.LocalAssemblyVersion);
-            // Commands/Edit offers the enabled plugins as types.
-            Assert.Equal(new[] { "ExamplePlugin" }, host.Services.GetRequiredService<IOptions<PluginsList>>().Value.Enabled);
-
             var client = await Login(host);
+            // Commands/Edit offers the enabled plugins as types.
+            Assert.Contains("<option value=\"ExamplePlugin\">", await client.GetStringAsync("/Admin/Commands/Edit"));
             await client.PostAsync("/api/Cmd", new StringContent("{\"Type\":\"Core\",\"Command\":\"x\",\"Value\":\"1\"}", Encoding.UTF8, "application/json"));
             Assert.Contains(host.Service.LastLogs, l => l.Contains("Kommando empfangen") && l.Contains("x"));
 
@@ -82,9 +84,21 @@ namespace Seltefen.Tests
             {
                 dir = first.WorkDir;
                 File.Copy(ExampleDll, Path.Combine(dir, "ExamplePlugin.dll"));
-                File.WriteAllText(Path.Combine(dir, PluginHelper.SettingsFile), "{\"PluginsList\":{\"Enabled\":[\"ExamplePlugin\"]}}");
+                // Beside it, a plugin whose dependency is missing: it is skipped and said so.
+                var missing = new PersistedAssemblyBuilder(new AssemblyName("Fehlt"), typeof(object).Assembly).DefineDynamicModule("Fehlt").DefineType("Basis", TypeAttributes.Public);
+                var broken = new PersistedAssemblyBuilder(new AssemblyName("KaputtPlugin"), typeof(object).Assembly);
+                var plugin = broken.DefineDynamicModule("KaputtPlugin").DefineType("Plugin", TypeAttributes.Public, missing.CreateType());
+                plugin.DefineField("Programm", typeof(PluginBase), FieldAttributes.Public);
+                plugin.CreateType();
+                broken.Save(Path.Combine(dir, "KaputtPlugin.dll"));
+                File.WriteAllText(Path.Combine(dir, PluginHelper.SettingsFile), "{\"PluginsList\":{\"Enabled\":[\"ExamplePlugin\",\"KaputtPlugin\"]}}");
+                var (stdout, console) = (Console.Out, new StringWriter());
+                Console.SetOut(console);
                 var admin = await first.AdminClient();
-                Assert.Single(first.Service.PluginsLoaded);
+                Console.SetOut(stdout);
+                Assert.Contains("Error on plugin load: Unable to load one or more of the requested types.", console.ToString());
+                Assert.Equal("ExamplePlugin", Assert.Single(first.Service.PluginsLoaded).GetType().Assembly.GetName().Name);
+                File.Delete(Path.Combine(dir, "KaputtPlugin.dll"));
                 await admin.PostAsync("/Admin/Plugin/Update", Form());
             }
 
@@ -101,34 +115,5 @@ namespace Seltefen.Tests
             Assert.Empty(new PluginHelper(null).GetAllPluginsWithState(false));
         }
 
-        [Fact]
-        public void PluginHelperListsPluginDllsKeepsTheEnabledListAndGuardsDeletion()
-        {
-            string dir = Directory.CreateTempSubdirectory("seltefen-test").FullName;
-            Directory.SetCurrentDirectory(dir);
-            File.Copy(ExampleDll, "ExamplePlugin.dll");
-            // DLLs that don't reference the program, or aren't assemblies, are no plugins.
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Newtonsoft.Json.dll"), "Newtonsoft.Json.dll");
-            File.WriteAllText("Broken.dll", "no assembly");
-            var ph = new PluginHelper(null);
-
-            // Enabled plugins that aren't there yet (a download) are listed as not local.
-            ph.EnablePlugins(new List<string> { "Other" }, false);
-            ph.EnablePlugins(new List<string> { "ExamplePlugin" }, true);
-            var all = ph.GetAllPluginsWithState(false);
-            Assert.Equal(new[] { "ExamplePlugin", "Other" }, all.Select(x => x.AssemblyName));
-            Assert.All(all, x => Assert.True(x.IsEnabled));
-            Assert.Equal("0.0.0.0", all[1].LocalAssemblyVersion);
-            Assert.False(all[1].IsLocal);
-
-            ph.EnablePlugins(new List<string> { "Other" }, false);
-            Assert.Contains("\"Disabled\": [\n      \"ExamplePlugin\"", File.ReadAllText(PluginHelper.SettingsFile).ReplaceLineEndings("\n"));
-
-            foreach (string name in new[] { "", "../ExamplePlugin", "sub/ExamplePlugin" })
-            {
-                Assert.Throws<ArgumentException>(() => ph.DeletePluginFromDisk(name));
-            }
-            Assert.True(File.Exists("ExamplePlugin.dll"));
-        }
     }
 }

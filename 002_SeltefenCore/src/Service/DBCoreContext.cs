@@ -152,7 +152,7 @@ public class DBCoreContext : DbContext, IDBCoreContext
         try
         {
             using (var source = new SqliteConnection("Filename=" + DBFilename + ";"))
-            using (var target = new SqliteConnection("Data Source=" + DBFilename + ".bak;"))
+            using (var target = new SqliteConnection("Data Source=" + DBFilename + ".bak;Pooling=False;"))
             {
                 source.Open();
                 target.Open();

@@ -443,7 +443,7 @@ namespace Seltefen.Core.Service
                         {
                             // Pages are zero-based with 10 rows each. For example, page 2 skips 20
                             // rows and takes the next 10.
-                            int page = args == null || args[0] == null ? 0 : int.Parse(args[0]);
+                            int page = args == null || args.Length == 0 || args[0] == null ? 0 : int.Parse(args[0]);
 
                             Dictionary<string, string> key2label = new Dictionary<string, string>();
                             List<string> keys = new List<string>();

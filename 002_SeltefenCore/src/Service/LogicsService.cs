@@ -97,6 +97,7 @@ namespace Seltefen.Core.Service
                 }
                 db.SaveChanges();
             }
+            LoadAll2Memory();
         }
 
 

@@ -185,6 +185,8 @@ namespace Seltefen.Core.Service
             //  Plugin: Sun
 
             Config.AddConfig(new Configuration() { ConfigID = 203, Type = "Plugin.Sun", Key = "ConfigKeyTimezone", Value = "2", ValueType = Configuration.CfgValueType.Textfield });
+            // The time zone (203) takes effect now that its default is seeded.
+            Config.ReloadConfig();
             using (var scope = _serviceProvider.CreateScope())
             {
                 var userService = scope.ServiceProvider.GetRequiredService<IUserService>();

@@ -51,6 +51,7 @@ namespace Seltefen.Web
                     try
                     {
                         var assembly = Assembly.LoadFrom(info.GetAssemblyFilename());
+                        assembly.GetTypes();
                         foreach (var part in ApplicationPartFactory.GetApplicationPartFactory(assembly).GetApplicationParts(assembly)) apm.ApplicationParts.Add(part);
                     }
                     catch (Exception)
