@@ -2,6 +2,7 @@ using System.Net;
 using HtmlAgilityPack;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Seltefen.Base.Helper;
 using Seltefen.Base.Models;
 using Seltefen.Base.Models.DB;
 
@@ -83,7 +84,8 @@ namespace Seltefen.Tests
                 Assert.Equal(("a", "d"), (both[0].MetaA, both[0].Description));
                 Assert.Equal("flur_kopie", both[1].Command);
             }
-            await client.GetAsync("/Admin/Commands/Delete/" + id);
+            Assert.Equal(HttpStatusCode.MethodNotAllowed, (await client.GetAsync("/Admin/Commands/Delete/" + id)).StatusCode);
+            await SeltefenHost.PostForm(client, "/Admin/Commands", "/Admin/Commands/Delete/" + id, new Dictionary<string, string>());
             Assert.Equal("Flur Kopie", host.Service.GetCoreDatabase().CommandTemplates.Single().Name);
         }
 
@@ -136,11 +138,36 @@ namespace Seltefen.Tests
             var created = await client.PostAsync("/Admin/Widgets/WizardWidget", new FormUrlEncodedContent(new Dictionary<string, string> { ["wname"] = "Küche" }));
             string id = created.Headers.Location.OriginalString.Split('/').Last();
             await client.GetAsync("/Admin/Widgets/Duplicate/" + id);
-            await client.GetAsync("/Admin/Widgets/Delete/" + id);
+            Assert.Equal(HttpStatusCode.MethodNotAllowed, (await client.GetAsync("/Admin/Widgets/Delete/" + id)).StatusCode);
+            await SeltefenHost.PostForm(client, "/Admin/Widgets", "/Admin/Widgets/Delete/" + id, new Dictionary<string, string>());
             using var db = host.Service.GetCoreDatabase();
             var copy = db.Widgets.Include(x => x.Configs).Include(x => x.AssignedSendCommands).Single(x => x.PredefinedID == null);
             Assert.Equal("Küche Kopie", copy.Configs.Single(x => x.WidgetTemplateConfigID == 1).Value);
             Assert.Equal(db.CommandTemplates.Single().CommandTemplateID, copy.AssignedSendCommands.Single().CommandTemplateID);
+        }
+
+        [Fact]
+        public async Task Migration101TurnsOldIconNamesIntoTheNewOnes()
+        {
+            using var host = new SeltefenHost();
+            var client = await host.AdminClient();
+            int id;
+            using (var db = host.Service.GetCoreDatabase())
+            {
+                // The switch's inactive icon (7) is stored before its icon (2).
+                var w = new Widget { WidgetTemplateID = 20, Configs = WidgetHelper.CreateWidgetConfig(new Dictionary<int, string> { { 7, "fa-lightbulb-o" }, { 1, "Lüfter" }, { 2, "fa-circle-o-notch" } }) };
+                db.Widgets.Add(w);
+                db.Lvl2Entries.Find(1).Icon = "fa-thermometer-full";
+                db.SaveChanges();
+                id = w.WidgetID;
+            }
+            Assert.Contains("Migration durchgef&uuml;hrt.", await client.GetStringAsync("/migration101?doit=1"));
+            using (var db = host.Service.GetCoreDatabase())
+            {
+                var configs = db.Widgets.Include(x => x.Configs).Single(x => x.WidgetID == id).Configs.OrderBy(x => x.WidgetTemplateConfigID);
+                Assert.Equal(new[] { "Lüfter", "icon-wind-on", "icon-wind-off" }, configs.Select(x => x.Value));
+                Assert.Equal("icon-temperature-on", db.Lvl2Entries.Find(1).Icon);
+            }
         }
 
         [Fact]

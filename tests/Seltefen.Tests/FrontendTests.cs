@@ -43,7 +43,7 @@ namespace Seltefen.Tests
                 Cfg(5, "Eingebettet", "http://example.org/b", "2"),
                 Cfg(5, "Neu", "http://example.org/c", "3"),
                 WidgetHelper.FastgenStepper(db, "Stufe", "icon-light-on", "1", "Core", "stufe", "stufe"),
-                WidgetHelper.FastgenStepperDecimal(db, "Soll", "icon-light-on", "21.5", "0.5", "Core", "stufe", "stufe"),
+                WidgetHelper.FastgenStepperDecimal(db, "Soll", "icon-light-on", "21.5", "0,5", "Core", "stufe", "stufe"),
                 WidgetHelper.FastgenDropdown(db, "Modus", "icon-light-on", "1", "Core", "stufe", "stufe", "1|Aus,2|Eco"),
                 Cfg(100, "Verlauf", "line", "[{\"key\":\"temp\",\"label\":\"Temperatur\",\"borderColor\":\"#f00\",\"pointRadius\":1,\"fill\":\"false\"}]"),
                 Cfg(105, "Protokoll", "[{\"key\":\"temp\",\"label\":\"Temperatur\"}]"),
@@ -96,7 +96,8 @@ namespace Seltefen.Tests
             var again = await client.PostAsync("/Account/Login", new FormUrlEncodedContent(Form("Username", "admin", "Password", SeltefenHost.AdminPassword)));
             Assert.Equal(HttpStatusCode.Conflict, again.StatusCode);
             Assert.Contains("Zu viele Login-Versuche innerhalb von 2 Sekunden", await again.Content.ReadAsStringAsync());
-            Assert.Equal("fail", await client.GetStringAsync("/Account/AppLogin?username=admin&password=falsch"));
+            Assert.Equal(HttpStatusCode.MethodNotAllowed, (await client.GetAsync("/Account/AppLogin?username=admin&password=falsch")).StatusCode);
+            Assert.Equal("fail", await (await client.PostAsync("/Account/AppLogin", new FormUrlEncodedContent(Form("username", "admin", "password", "falsch")))).Content.ReadAsStringAsync());
 
             await Task.Delay(2100);
             var right = await client.PostAsync("/Account/Login?returnUrl=%2FFrontend%2FIndex", new FormUrlEncodedContent(Form("Username", "admin", "Password", SeltefenHost.AdminPassword)));
@@ -104,8 +105,12 @@ namespace Seltefen.Tests
             Assert.Contains("Administration", await client.GetStringAsync("/"));
             Assert.Equal("/", (await client.GetAsync("/Account/Logout")).Headers.Location.OriginalString);
             Assert.Equal(HttpStatusCode.Redirect, (await client.GetAsync("/")).StatusCode);
-            Assert.Equal("ok", await host.Client().GetStringAsync("/Account/AppLogin?username=admin&password=" + SeltefenHost.AdminPassword));
+            Assert.Equal("ok", await (await host.Client().PostAsync("/Account/AppLogin", new FormUrlEncodedContent(Form("username", "admin", "password", SeltefenHost.AdminPassword)))).Content.ReadAsStringAsync());
             Assert.Equal("Zugriff nicht erlaubt!", await client.GetStringAsync("/Account/AccessDenied"));
+            // A return address on another site leads home.
+            await Task.Delay(2100);
+            var outside = await client.PostAsync("/Account/Login?returnUrl=http%3A%2F%2Fexample.org%2F", new FormUrlEncodedContent(Form("Username", "admin", "Password", SeltefenHost.AdminPassword)));
+            Assert.Equal("/", outside.Headers.Location.OriginalString);
         }
 
         [Fact]
@@ -127,6 +132,7 @@ namespace Seltefen.Tests
             Assert.Contains("<iframe class=\"widgetiframe\" src=\"http://example.org/b\"", page);
             Assert.Contains("target=\"_blank\"", page);
             Assert.Contains("<option value=\"2\" selected=\"selected\">Eco</option>", page);
+            Assert.Contains(" - 0.5; box.text(", page);
             Assert.Contains("<td>Temperatur</td><td>21.5</td>", page);
             Assert.Contains("loadWidget(" + Id(w, 110) + ", ['loadimage'])", page);
             Assert.Contains("\"label\":\"Temperatur\"", page);
@@ -249,7 +255,19 @@ namespace Seltefen.Tests
 
             // The entry's edit page deletes it and leads back to the page it was opened from.
             Assert.Contains("/Admin/MenuEdit/DeleteLvl2/2\"", await client.GetStringAsync("/Admin/MenuEdit/EditLvl2/2?lvl1id=1&returnurl=%2FFrontend%2FIndex%2F1"));
-            Assert.Equal("/Frontend/Index/1", (await client.GetAsync("/Admin/MenuEdit/DeleteLvl2/2")).Headers.Location.OriginalString);
+            Assert.Equal(HttpStatusCode.MethodNotAllowed, (await client.GetAsync("/Admin/MenuEdit/DeleteLvl2/2")).StatusCode);
+            var deleted = await SeltefenHost.PostForm(client, "/Admin/MenuEdit/EditLvl2/2?lvl1id=1&returnurl=%2FFrontend%2FIndex%2F1", "/Admin/MenuEdit/DeleteLvl2/2", Form());
+            Assert.Equal("/Frontend/Index/1", deleted.Headers.Location.OriginalString);
+
+            // With no entries left, the first one of each level is created; a return address on
+            // another site leads home.
+            await SeltefenHost.PostForm(client, "/Admin/MenuEdit/EditLvl2/1?lvl1id=1&returnurl=%2F", "/Admin/MenuEdit/DeleteLvl2/1", Form());
+            var first = await SeltefenHost.PostForm(client, "/Admin/MenuEdit/EditLvl2/0?lvl1id=1&returnurl=%2F", "/Admin/MenuEdit/EditLvl2/0?lvl1id=1", Form("MenuName", "Neu", "Icon", "icon-info-on"));
+            Assert.Equal("/", first.Headers.Location.OriginalString);
+            await SeltefenHost.PostForm(client, "/Admin/MenuEdit/EditLvl1/1?returnurl=%2F", "/Admin/MenuEdit/DeleteLvl1/1", Form());
+            var menu = await SeltefenHost.PostForm(client, "/Admin/MenuEdit/EditLvl1/0?returnurl=http%3A%2F%2Fexample.org%2F", "/Admin/MenuEdit/EditLvl1/0", Form("MenuName", "Keller", "Icon", "icon-info-on"));
+            Assert.Equal("/", menu.Headers.Location.OriginalString);
+            Assert.Equal("Keller", host.Service.GetCoreDatabase().Lvl1Entries.Single().MenuName);
         }
 
         [Fact]

@@ -77,7 +77,7 @@ namespace Seltefen.Tests
             Assert.Contains("Daten wurden gespeichert", await again.Content.ReadAsStringAsync());
 
             // A deleted logic no longer answers.
-            await admin.GetAsync("/Admin/Logic/Delete/1");
+            await SeltefenHost.PostForm(admin, "/Admin/Logic", "/Admin/Logic/Delete/1", new Dictionary<string, string>());
             Send(host, "Test", "B", "false");
             await host.Client().PostAsync("/api/Cmd", new StringContent("{\"Type\":\"Test\",\"Command\":\"A\",\"Value\":\"true\"}", Encoding.UTF8, "application/json"));
             await Task.Delay(500);

@@ -28,7 +28,7 @@ namespace Seltefen.Tests
             var client = host.Client();
             for (int i = 0; i < 3; i++)
             {
-                var answer = await client.GetAsync("/Account/AppLogin?username=admin&password=" + SeltefenHost.AdminPassword);
+                var answer = await client.PostAsync("/Account/AppLogin", new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = "admin", ["password"] = SeltefenHost.AdminPassword }));
                 if (await answer.Content.ReadAsStringAsync() == "ok") return client;
                 await Task.Delay(2100);
             }
@@ -110,7 +110,7 @@ namespace Seltefen.Tests
             Assert.False(info.IsEnabled || info.IsSuccessfullyEnabled);
 
             var admin2 = await Login(host);
-            await admin2.GetAsync("/Admin/Plugin/Delete?p=ExamplePlugin");
+            await SeltefenHost.PostForm(admin2, "/Admin/Plugin", "/Admin/Plugin/Delete?p=ExamplePlugin", new Dictionary<string, string>());
             Assert.False(File.Exists(Path.Combine(dir, "ExamplePlugin.dll")));
             Assert.Empty(new PluginHelper(null).GetAllPluginsWithState(false));
         }

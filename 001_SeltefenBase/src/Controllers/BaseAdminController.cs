@@ -71,7 +71,8 @@ namespace Seltefen.Base.Controllers
                 _context = service.GetCoreDatabase();
                 disposeContext = true;
             }
-
+            try
+            {
                 var rolesDB = _context.AuthRoles.ToList();
 
                 RolesSelectionVM Roles4Selection = new RolesSelectionVM();
@@ -92,11 +93,14 @@ namespace Seltefen.Base.Controllers
                     Roles4Selection.AllRoles.Add(itemRole);
                 }
 
-            ViewBag.Roles4Selection = Roles4Selection;
-
-            if(disposeContext)
+                ViewBag.Roles4Selection = Roles4Selection;
+            }
+            finally
             {
-                _context.Dispose();
+                if(disposeContext)
+                {
+                    _context.Dispose();
+                }
             }
         }
  

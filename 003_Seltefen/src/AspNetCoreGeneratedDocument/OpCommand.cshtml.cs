@@ -337,6 +337,7 @@ Write(it.MetaOptions);
             $(""#pickerValO"").remove();//metaoptions
         }
         else {
+            $(""#pickerValO"").remove();//metaoptions
             if (nv == ""TrueOrFalse"") {
                 $('.pickerValA').selectpicker('show');
                 $("".pickerValB"").hide();
@@ -353,7 +354,6 @@ Write(it.MetaOptions);
                 //get-metaoptions
                 var nmoStr = $(""#pickerCmd option:selected"").data(""metaoptions"");
                 if (nmoStr != null && nmoStr != undefined && nmoStr.Options != null) {
-                    $(""#pickerValO"").remove();
                     $(""#pickerValB"").after('&nbsp;<select id=""pickerValO"" name=""pickerValO"" class=""pickerValO form-inline""></select>');
                     jQuery.each(nmoStr.Options, function (key, val) {
                         $(""#pickerValO"").append($(""<option></option>"").attr(""value"", key).text(val));                        

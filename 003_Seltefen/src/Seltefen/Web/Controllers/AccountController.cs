@@ -40,7 +40,7 @@ namespace Seltefen.Web.Controllers
                 {
                     var principalG = _authService.LoginGuest();
                     await HttpContext.SignInAsync("Cookies", principalG, GetAuthenticationProps(model.SaveLogin));
-                    return Redirect(returnUrl ?? "/");
+                    return Redirect(Url.IsLocalUrl(returnUrl) ? returnUrl : "/");
                 }
             }
 
@@ -50,7 +50,7 @@ namespace Seltefen.Web.Controllers
                 if (principal != null)
                 {
                     await HttpContext.SignInAsync("Cookies", principal, GetAuthenticationProps(model.SaveLogin));
-                    return Redirect(returnUrl ?? "/");
+                    return Redirect(Url.IsLocalUrl(returnUrl) ? returnUrl : "/");
                 }
                 ModelState.AddModelError("error", "Benutzer oder Passwort ungültig!");
             }
@@ -60,7 +60,6 @@ namespace Seltefen.Web.Controllers
 
         [Throttle(Name = "loginappthrottle", Seconds = 2)]
         [HttpPost]
-        [HttpGet]
         public async Task<IActionResult> AppLogin(string username, string password)
         {
             if (GuestIsAllowed() && string.IsNullOrWhiteSpace(username) && string.IsNullOrWhiteSpace(password))

@@ -89,7 +89,7 @@ namespace Seltefen.Web.Helper
 
                 foreach (var lvl1entry in coreDB.Lvl1Entries.Include(x => x.Entries).ToList())
                 {
-                    foreach (var kv in dictRep)
+                    foreach (var kv in dictRep.OrderByDescending(x => x.Key.Length))
                     {
                         lvl1entry.Icon = lvl1entry.Icon.Replace(kv.Key, kv.Value);
                         foreach (var lvl2entry in lvl1entry.Entries)
@@ -107,11 +107,11 @@ namespace Seltefen.Web.Helper
         {
             string appendsecondState = null;
 
-            foreach (var wc in w.Configs)
+            foreach (var wc in w.Configs.OrderBy(x => x.WidgetTemplateConfigID))
             {
                 if (wc.Value != null)
                 {
-                    foreach (var kv in dictRep)
+                    foreach (var kv in dictRep.OrderByDescending(x => x.Key.Length))
                     {
                         appendsecondState = CheckReplacementChecker(wc, kv.Key, kv.Value);
                         if (appendsecondState != null)

@@ -19,27 +19,30 @@ namespace Seltefen.Web.Helper
         public override void OnActionExecuting(ActionExecutingContext c)
         {
             var key = string.Concat(Name, "-", c.HttpContext.Request.HttpContext.Connection.RemoteIpAddress);
-            if (!Cache.TryGetValue(key, out bool entry))
+            lock (Cache)
             {
-                // Create new cache entry.
-                var cacheEntryOptions = new MemoryCacheEntryOptions()
-                .SetAbsoluteExpiration(TimeSpan.FromSeconds(Seconds));
-                Cache.Set(key, true, cacheEntryOptions);
-            }
-            else
-            {
-                var message = Message;
-                if (string.IsNullOrEmpty(message))
+                if (!Cache.TryGetValue(key, out bool entry))
                 {
-                    var geturl = c.HttpContext.Request.GetDisplayUrl();
-                    message = "Zu viele Login-Versuche innerhalb von {n} Sekunden. <a href='" + WebUtility.HtmlEncode(geturl) + "'>Zur&uuml;ck</a>";
+                    // Create new cache entry.
+                    var cacheEntryOptions = new MemoryCacheEntryOptions()
+                    .SetAbsoluteExpiration(TimeSpan.FromSeconds(Seconds));
+                    Cache.Set(key, true, cacheEntryOptions);
                 }
-                c.Result = new ContentResult()
+                else
                 {
-                    ContentType = "text/html",
-                    Content = message.Replace("{n}", Seconds.ToString())
-                };
-                c.HttpContext.Response.StatusCode = 409;
+                    var message = Message;
+                    if (string.IsNullOrEmpty(message))
+                    {
+                        var geturl = c.HttpContext.Request.GetDisplayUrl();
+                        message = "Zu viele Login-Versuche innerhalb von {n} Sekunden. <a href='" + WebUtility.HtmlEncode(geturl) + "'>Zur&uuml;ck</a>";
+                    }
+                    c.Result = new ContentResult()
+                    {
+                        ContentType = "text/html",
+                        Content = message.Replace("{n}", Seconds.ToString())
+                    };
+                    c.HttpContext.Response.StatusCode = 409;
+                }
             }
         }
 

@@ -57,7 +57,7 @@ namespace Seltefen.Web.Controllers.Components
             //State is set from the widget configuration
             ViewBag.State = Convert.ToDecimal(widget.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 3)?.Value, CultureInfo.InvariantCulture);
             //StepValue is the inital value of the widget form the configuration
-            ViewBag.StepValue = widget.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 4).Value.Replace(",", "");
+            ViewBag.StepValue = widget.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 4).Value.Replace(",", ".");
 
             //We explicitely look for the receive item in the view component, because a widget can have multiple receive items assiged
             Widget2ReceiveCommand w2rc = widget.AssignedReceiveCommands.FirstOrDefault();

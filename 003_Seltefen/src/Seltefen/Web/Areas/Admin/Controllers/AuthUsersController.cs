@@ -181,6 +181,10 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             }
 
             AuthUser? u = await _context.AuthUsers.SingleOrDefaultAsync(m => m.AuthUserID == id);
+            if (u == null)
+            {
+                return NotFound();
+            }
             _context.AuthUsers.Remove(u!);
             await _context.SaveChangesAsync();
             return RedirectToAction(nameof(Index));

@@ -69,6 +69,10 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                     if (c.CommandTemplateID > 0)
                     {
                         tn = db.CommandTemplates.FirstOrDefault(x => x.CommandTemplateID == c.CommandTemplateID);
+                        if (tn == null)
+                        {
+                            return NotFound();
+                        }
                         tn.Command = c.Command;
                         tn.Description = c.Description;
                         tn.DeviceID = c.DeviceID;
@@ -102,6 +106,10 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             using (var db = service.GetCoreDatabase())
             {
                 var x = db.CommandTemplates.FirstOrDefault(x => x.CommandTemplateID == ID);
+                if (x == null)
+                {
+                    return NotFound();
+                }
                 CommandTemplate ct = new CommandTemplate()
                 {
                     Command = x.Command + "_kopie",
@@ -120,6 +128,8 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             return RedirectToAction("Index");
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public IActionResult Delete(int ID)
         {
             using (var db = service.GetCoreDatabase())

@@ -62,6 +62,10 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             using (var db = service.GetCoreDatabase())
             {
                 cfg = await db.Configurations.SingleOrDefaultAsync(m => m.ConfigID == id && m.DeviceID == deviceid);
+                if (cfg == null)
+                {
+                    return NotFound();
+                }
                 if (await TryUpdateModelAsync<Configuration>(cfg, "", s => s.Value))
                 {
                     try

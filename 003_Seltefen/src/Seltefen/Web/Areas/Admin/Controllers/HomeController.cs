@@ -128,7 +128,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
         [HttpPost]
         public async Task<IActionResult> Check4Updates(string version = null)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             client.DefaultRequestHeaders.Accept.Clear();
 
             if (string.IsNullOrWhiteSpace(version))
@@ -170,8 +170,8 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             }
 
             progress = "Downloade Seltefen ...";
-            var httpclient = new HttpClient();
-            using (var response = httpclient.GetAsync(PluginController.CloudURL(service) + "api/Update/download?runtime=" + _hcfg.Value.Runtime, HttpCompletionOption.ResponseHeadersRead).Result)
+            using var httpclient = new HttpClient();
+            using (var response = await httpclient.GetAsync(PluginController.CloudURL(service) + "api/Update/download?runtime=" + _hcfg.Value.Runtime, HttpCompletionOption.ResponseHeadersRead))
             {
                 response.EnsureSuccessStatusCode();
 

@@ -64,13 +64,14 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 // catch returns the error text.
                 var file = HttpContext.Request.Form.Files[0];
                 // The upload is written to a fresh temp file and read back as text before parsing;
-                // the temp file is left in place afterwards.
+                // the temp file is deleted once read.
                 var filePath = Path.GetTempFileName();
                 using (var stream = new FileStream(filePath, FileMode.Create))
                 {
                     await file.CopyToAsync(stream);
                 }
                 var data = System.IO.File.ReadAllText(filePath);
+                System.IO.File.Delete(filePath);
                 var importResult = LogicsImportExport.Import(service, data);
 
                 return Content(importResult);
@@ -85,6 +86,8 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             ViewBag.linkId = linkId;
             return View();
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public IActionResult Delete(int id)
         {
             service.LogicsService.DeleteLogic(id);

@@ -27,6 +27,10 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 using (IDBCoreContext ctx = service.GetCoreDatabase())
                 {
                     entry = ctx.Lvl1Entries.Where(x => x.UIMenuLvl1EntryID == id).FirstOrDefault();
+                    if (entry == null)
+                    {
+                        return NotFound();
+                    }
                     PopulateRoles4Selection(ctx, entry.RoleIDs);
                 }
             }
@@ -56,7 +60,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                     }
                     else
                     {
-                        var maxOrder = ctx.Lvl1Entries.ToList().Max(x => x.Order);
+                        var maxOrder = ctx.Lvl1Entries.Max(x => (int?)x.Order) ?? 0;
                         record.Order = maxOrder + 1;
                         ctx.Lvl1Entries.Add(record);
                     }
@@ -82,7 +86,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
 
                     ctx.SaveChanges();
                 }
-                if (TempData["returnurl"] == null)
+                if (!Url.IsLocalUrl((string)TempData["returnurl"]))
                 {
                     TempData["returnurl"] = "/";
                 }
@@ -94,6 +98,8 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             TempData.Keep("returnurl");
             return View(entry);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public IActionResult DeleteLvl1(int id)
         {
             using (IDBCoreContext ctx = service.GetCoreDatabase())
@@ -102,6 +108,10 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                     .Include(i => i.Entries)
              .Where(x => x.UIMenuLvl1EntryID == id)
              .FirstOrDefault();
+                if (record == null)
+                {
+                    return NotFound();
+                }
                 var wids = ctx.Widget2UIMenus.Include(x => x.UIMenuLvl2Entry)
                     .Where(x => record.Entries.Select(s => s.UIMenuLvl2EntryID).Contains(x.UIMenuLvl2Entry.UIMenuLvl2EntryID))
                     .ToList();
@@ -110,7 +120,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 ctx.Lvl1Entries.Remove(record);
                 ctx.SaveChanges();
             }
-            if (TempData["returnurl"] == null)
+            if (!Url.IsLocalUrl((string)TempData["returnurl"]))
             {
                 TempData["returnurl"] = "/";
             }
@@ -124,6 +134,10 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 using (IDBCoreContext ctx = service.GetCoreDatabase())
                 {
                     entry = ctx.Lvl2Entries.Include(x => x.UIMenuLvl1Entry).Where(x => x.UIMenuLvl2EntryID == id).FirstOrDefault();
+                    if (entry == null)
+                    {
+                        return NotFound();
+                    }
                     PopulateRoles4Selection(ctx, entry.RoleIDs);
                 }
             }
@@ -150,7 +164,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                     }
                     else
                     {
-                        var maxOrder = ctx.Lvl2Entries.ToList().Max(x => x.Order);
+                        var maxOrder = ctx.Lvl2Entries.Max(x => (int?)x.Order) ?? 0;
                         record.Order = maxOrder + 1;
                         record.UIMenuLvl1Entry = ctx.Lvl1Entries.Where(x => x.UIMenuLvl1EntryID == lvl1id).FirstOrDefault();
                         ctx.Lvl2Entries.Add(record);
@@ -174,7 +188,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
 
                     ctx.SaveChanges();
                 }
-                if (TempData["returnurl"] == null)
+                if (!Url.IsLocalUrl((string)TempData["returnurl"]))
                 {
                     TempData["returnurl"] = "/";
                 }
@@ -183,11 +197,17 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             TempData.Keep("returnurl");
             return View(entry);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public IActionResult DeleteLvl2(int id)
         {
             using (IDBCoreContext ctx = service.GetCoreDatabase())
             {
                 var record = ctx.Lvl2Entries.Where(x => x.UIMenuLvl2EntryID == id).FirstOrDefault();
+                if (record == null)
+                {
+                    return NotFound();
+                }
                 var wids = ctx.Widget2UIMenus.Include(x => x.UIMenuLvl2Entry)
                     .Where(x => record.UIMenuLvl2EntryID == x.UIMenuLvl2Entry.UIMenuLvl2EntryID)
                     .ToList();
@@ -195,7 +215,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 ctx.Lvl2Entries.Remove(record);
                 ctx.SaveChanges();
             }
-            if (TempData["returnurl"] == null)
+            if (!Url.IsLocalUrl((string)TempData["returnurl"]))
             {
                 TempData["returnurl"] = "/";
             }

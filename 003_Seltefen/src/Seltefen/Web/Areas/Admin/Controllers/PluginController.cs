@@ -62,6 +62,8 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             return RedirectToAction("Index");
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public IActionResult Delete(string p)
         {
             PluginHelper _ph = new PluginHelper(null);

@@ -42,6 +42,8 @@ namespace Seltefen.Web.Areas.Admin.Controllers
 
             return View(items);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public IActionResult Delete(int ID)
         {
             Widget? model = null;
@@ -52,6 +54,10 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 dbContext.Widget2UIMenus.RemoveRange(itemsToRemove);
 
                 model = dbContext.Widgets.Include(x => x.Configs).Include(i => i.AssignedReceiveCommands).Include(i => i.AssignedSendCommands).FirstOrDefault(x => x.WidgetID == ID);
+                if (model == null)
+                {
+                    return NotFound();
+                }
                 dbContext.WidgetConfig.RemoveRange(model.Configs);
                 dbContext.Widgets.Remove(model);
                 dbContext.SaveChanges();
@@ -223,6 +229,10 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             using (IDBCoreContext dbContext = service.GetCoreDatabase())
             {
                 Widget w = dbContext.Widgets.Include(i=>i.Configs).Include(i => i.AssignedReceiveCommands).Include(i => i.AssignedSendCommands).FirstOrDefault(x => x.WidgetID == ID);
+                if (w == null)
+                {
+                    return NotFound();
+                }
 
                 Widget newW = new Widget { EditModeInfo = w.EditModeInfo, HideFromEnabledWidgets = w.HideFromEnabledWidgets, WidgetTemplateID = w.WidgetTemplateID };
                 dbContext.Widgets.Add(newW);
