@@ -265,6 +265,7 @@ namespace Seltefen.Tests
             var first = await SeltefenHost.PostForm(client, "/Admin/MenuEdit/EditLvl2/0?lvl1id=1&returnurl=%2F", "/Admin/MenuEdit/EditLvl2/0?lvl1id=1", Form("MenuName", "Neu", "Icon", "icon-info-on"));
             Assert.Equal("/", first.Headers.Location.OriginalString);
             await SeltefenHost.PostForm(client, "/Admin/MenuEdit/EditLvl1/1?returnurl=%2F", "/Admin/MenuEdit/DeleteLvl1/1", Form());
+            Assert.DoesNotContain("example.org", await client.GetStringAsync("/Admin/MenuEdit/EditLvl1/0?returnurl=http%3A%2F%2Fexample.org%2F"));
             var menu = await SeltefenHost.PostForm(client, "/Admin/MenuEdit/EditLvl1/0?returnurl=http%3A%2F%2Fexample.org%2F", "/Admin/MenuEdit/EditLvl1/0", Form("MenuName", "Keller", "Icon", "icon-info-on"));
             Assert.Equal("/", menu.Headers.Location.OriginalString);
             Assert.Equal("Keller", host.Service.GetCoreDatabase().Lvl1Entries.Single().MenuName);
