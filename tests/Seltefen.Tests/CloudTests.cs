@@ -112,14 +112,15 @@ namespace Seltefen.Tests
                 .Op("dim", "OpCommand", new { customNtype = "Core", customNcmd = "Dimmer", customPickerUseInputValue = true })
                 .Op("info", "OpTriggerAlexaInfo", new { customPickerAlexaIntent = "Temperatur" })
                 .Op("text", "OpCommandText", new { customText = "Es sind" })
+                .Op("wait", "OpCommandWait", new { customWaitMs = 100 })
                 .Op("temp", "OpCommandGetLastValue", new { customNtype = "Core", customNcmd = "Temp" })
                 .Op("geo", "OpTriggerGeoFence", new { customGeoUser = "1" }, "output_1", "output_2")
                 .Op("home", "OpCommand", new { customNtype = "Core", customNcmd = "Anwesend", customPickerValA = "ja" })
                 .Op("bell", "OpTriggerCommand", new { customNtype = "Core", customNcmd = "Klingel", customPickerUseOutputValue = true }, "output_1", "output_2")
-                .Op("push", "OpCommandPush", new { customPushRecipient = "1", customPushTitel = "Es klingelt", customPushContent = "Öffnen?", customPushSelection1 = "Ja", customPushSelection2 = "Nein" }, o3)
+                .Op("push", "OpCommandPush", new { customPushRecipient = "1", customPushTitel = "Es klingelt", customPushContent = "Öffnen? ###VALUE###", customPushSelection1 = "Ja", customPushSelection2 = "Nein" }, o3)
                 .Op("door", "OpCommand", new { customNtype = "Core", customNcmd = "Tuer", customPickerValA = "auf" })
                 .Link("alexa", "output_1", "on").Link("alexa", "output_2", "off").Link("alexa", "output_3", "dim")
-                .Link("info", "output_1", "text").Link("text", "output_1", "temp")
+                .Link("info", "output_1", "text").Link("text", "output_1", "wait").Link("wait", "output_1", "temp")
                 .Link("geo", "output_1", "home").Link("bell", "output_1", "push").Link("push", "output_1", "door");
             logics.SaveLogic(new LogicEntry { LogicName = "Cloud", Enabled = true, Data = cloudLogic.Json.ToString() });
             logics.SaveLogic(new LogicEntry { LogicName = "Aus", Enabled = false, Data = new Graph().Op("alexa", "OpTriggerAlexa", new { customAlexaFriendlyName = "Radio" }, o3).Json.ToString() });
@@ -195,9 +196,12 @@ namespace Seltefen.Tests
         {
             await cloud.App("TransferCommandItem", new { cmd = new { Type = "Core", Command = "Klingel", Value = "1" } });
             await Cloud.Until(async () => (await cloud.Received("TransferPushNotification")).Count == 1);
+            await cloud.App("TransferCommandItem", new { cmd = new { Type = "Core", Command = "Klingel", Value = "2" } });
+            await Cloud.Until(async () => (await cloud.Received("TransferPushNotification")).Count == 2);
             var push = (await cloud.Received("TransferPushNotification"))[0]["Data"];
             Assert.Equal("Es klingelt", (string)push["Title"]);
-            Assert.Equal("Öffnen?", (string)push["Content"]);
+            Assert.Equal("Öffnen? 1", (string)push["Content"]);
+            Assert.Equal("Öffnen? 2", (string)(await cloud.Received("TransferPushNotification"))[1]["Data"]["Content"]);
             Assert.Equal(new[] { "Ja", "Nein" }, push["CallbackSelection"].AsArray().Select(x => (string)x["Item1"]));
 
             await cloud.App("TransferPushNotificationResponse", new { PCommand = (string)push["CallbackSelection"][0]["Item2"] });

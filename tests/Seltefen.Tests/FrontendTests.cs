@@ -6,6 +6,7 @@ using Microsoft.EntityFrameworkCore;
 using Seltefen.Base.Helper;
 using Seltefen.Base.Models;
 using Seltefen.Base.Models.DB;
+using Seltefen.Core.Service;
 
 namespace Seltefen.Tests
 {
@@ -163,6 +164,16 @@ namespace Seltefen.Tests
             Assert.Contains("switchon stateOn", page);
             // In edit mode the placeholder stays.
             Assert.Contains("Keine Geräte eingeschaltet.", await client.GetStringAsync("/?editmode=1"));
+
+            // A role that sees the switch and the placeholder but not the widgets before them.
+            using (var db = host.Service.GetCoreDatabase())
+            {
+                db.Lvl2Entries.OrderBy(x => x.Order).First().RoleIDs = new List<int> { 2 };
+                db.Widget2UIMenus.Include(x => x.Widget).Where(x => x.Widget.WidgetTemplateID == 20 || x.Widget.WidgetTemplateID == 21).ToList().ForEach(x => x.RoleIDs = new List<int> { 2 });
+                db.SaveChanges();
+            }
+            var guest = host.Service.FeGenerator.GetPage(null, 2).viewModel.Single().Widgets;
+            Assert.Equal(new[] { Id(w, 20), Id(w, 20) }, guest.Select(x => x.Widget.WidgetID));
         }
 
         [Fact]
@@ -192,6 +203,15 @@ namespace Seltefen.Tests
                 Assert.Equal("true", db.CommandTemplates.Single(x => x.Command == "licht").LastValue);
             }
             Assert.Contains("switchon stateOn", await client.GetStringAsync("/Frontend/RenderWidget?id=" + Id(w, 20)));
+
+            // Pages open and close while updates go out.
+            var pages = Task.Run(async () =>
+            {
+                for (int i = 0; i < 20; i++)
+                    await (await host.Server.CreateWebSocketClient().ConnectAsync(new Uri(host.Server.BaseAddress, "ws"), CancellationToken.None)).CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+            });
+            while (!pages.IsCompleted) ((SeltefenService)host.Service).BroadcastToClient("javascript:UpdateWidgets([1]);");
+            await pages;
         }
 
         [Fact]

@@ -353,6 +353,17 @@ namespace Seltefen.Tests
             Assert.Equal("21,5", (await logics.ExamineOp(log, null, "21,5")).Item3);
             using (var logs = host.Service.PersistentLogService.GetLogsDatabase())
                 Assert.Equal(21.5m, logs.Logs.Single(x => x.Key == "temp").ValAsDec);
+            // Logging changes only: a change of sign is a change, for decimals and integers.
+            log.customValueSaveChangedOnly = true;
+            await logics.ExamineOp(log, null, "-21,5");
+            var steps = new LogicOpCommandLog { customType = "OpCommandLog", customValueKey = "stufe", customPickerValueType = 1, customValueSaveChangedOnly = true };
+            await logics.ExamineOp(steps, null, "3");
+            await logics.ExamineOp(steps, null, "-3");
+            using (var logs = host.Service.PersistentLogService.GetLogsDatabase())
+            {
+                Assert.Equal(new decimal?[] { 21.5m, -21.5m }, logs.Logs.Where(x => x.Key == "temp").OrderBy(x => x.LogID).Select(x => x.ValAsDec).ToArray());
+                Assert.Equal(new int?[] { 3, -3 }, logs.Logs.Where(x => x.Key == "stufe").OrderBy(x => x.LogID).Select(x => x.ValAsInt).ToArray());
+            }
 
             Template(host, "T", "L");
             Send(host, "T", "L", "42");

@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -18,6 +19,17 @@ namespace Seltefen.Tests
     public sealed class SeltefenHost : WebApplicationFactory<Program>
     {
         public string WorkDir { get; }
+
+        /// <summary>
+        /// Another socket on the discovery port, from before the first program starts until the
+        /// discovery test frees it (none if another process has the port).
+        /// </summary>
+        public static readonly UdpClient DiscoveryPortHolder;
+
+        static SeltefenHost()
+        {
+            try { DiscoveryPortHolder = new UdpClient(6111); } catch (SocketException) { }
+        }
 
         public SeltefenHost(string workDir = null)
         {

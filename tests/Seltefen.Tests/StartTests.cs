@@ -97,6 +97,8 @@ namespace Seltefen.Tests
         {
             using var host = new SeltefenHost();
             _ = host.Services;
+            // The port was held while the programs started; the listener takes it once it is free.
+            SeltefenHost.DiscoveryPortHolder?.Dispose();
             using var udp = new UdpClient(0);
             byte[] ask = Encoding.ASCII.GetBytes("whereareyou");
             var receive = udp.ReceiveAsync();
@@ -105,6 +107,7 @@ namespace Seltefen.Tests
                 await udp.SendAsync(ask, ask.Length, new IPEndPoint(IPAddress.Loopback, 6111));
                 await Task.WhenAny(receive, Task.Delay(1500));
             }
+            Assert.True(receive.IsCompleted, "no answer to the discovery datagram");
             Assert.Equal("0:5111", Encoding.ASCII.GetString((await receive).Buffer));
         }
     }

@@ -67,7 +67,7 @@ public static class ImageHelper {
 
             //resize
             using (Stream stream = new MemoryStream(imageBytes)) {
-                var image = SixLabors.ImageSharp.Image.Load(stream);
+                using var image = SixLabors.ImageSharp.Image.Load(stream);
                 // Max mode keeps the aspect ratio inside a size by size box, so 600×400 with size
                 // 150 becomes 150×100.
                 image.Mutate(x => x
@@ -76,7 +76,7 @@ public static class ImageHelper {
                         Mode = SixLabors.ImageSharp.Processing.ResizeMode.Max
                     }));
                 using (MemoryStream ms = new MemoryStream()) {
-                    image.SaveAsJpeg(ms, new JpegEncoder() { Quality = 70 });
+                    image.SaveAsJpeg(ms, new JpegEncoder() { Quality = quality });
                     imageBytes = ms.ToArray();
                 }
             }

@@ -61,7 +61,7 @@ namespace Seltefen.Core.Helper
                                     if(item.Widget != null)
                                     {
                                         item.Widget.GlobalUID = item.Widget.GlobalUID ?? Guid.NewGuid().ToString();
-                                        ic.Widgets.Add(item.Widget);
+                                        if (!ic.Widgets.Contains(item.Widget)) ic.Widgets.Add(item.Widget);
                                     }
                                 }
 
@@ -74,7 +74,7 @@ namespace Seltefen.Core.Helper
                                     if (item.Widget != null)
                                     {
                                         item.Widget.GlobalUID = item.Widget.GlobalUID ?? Guid.NewGuid().ToString();
-                                        ic.Widgets.Add(item.Widget);
+                                        if (!ic.Widgets.Contains(item.Widget)) ic.Widgets.Add(item.Widget);
                                     }
                                 }
                             }
@@ -85,8 +85,7 @@ namespace Seltefen.Core.Helper
                 // so the exported ids exist in the source database too.
                 db.SaveChanges();
 
-                // Widgets reached through several commands appear more than once in ic.Widgets;
-                // Contains ignores duplicates here.
+                // Each widget is in ic.Widgets once, however many commands reach it.
                 var allWidgetGlobalUIDs = ic.Widgets.Select(x => x.GlobalUID).ToList();
                 w2uis = db.Widget2UIMenus
                     .Include(i => i.UIMenuLvl2Entry)

@@ -21,15 +21,15 @@ namespace Seltefen.Core.Helper
         }
         public MetaOptionsCreator AddOption(string key, string value)
         {
-            // Keys must be unique, because a repeated key makes the dictionary Add throw.
-            options.Add(new Tuple<string,string>(key,value));
-
+            // Keys must be unique, because a repeated key makes the dictionary Add throw, before
+            // the list takes it.
             if (!IsPropertyExist(data, "Options"))
             {
                 data.Options = new Dictionary<string, string>();
             }
 
             ((Dictionary<string, string>)data.Options).Add(key, value);
+            options.Add(new Tuple<string,string>(key,value));
 
             return this;
         }

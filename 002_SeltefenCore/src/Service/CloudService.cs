@@ -190,12 +190,17 @@ namespace Seltefen.Core.Service
                             }
                         }
 
-                        // A Close frame from the server ends StartConn without going through the
-                        // status handling after the loop. The next failed heartbeat reconnects.
+                        // A Close frame ends the link. One from the server is answered with a normal
+                        // closure; one that answers ReInit's close needs no reply. The next failed
+                        // heartbeat reconnects.
                         if (received.MessageType == WebSocketMessageType.Close)
                         {
-                            await ws.CloseAsync(WebSocketCloseStatus.InvalidMessageType, "I don't do binary", CancellationToken.None);
-                            return;
+                            LastStatusText = $"Verbindung getrennt.";
+                            if (ws.State == WebSocketState.CloseReceived)
+                            {
+                                await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, received.CloseStatusDescription, CancellationToken.None);
+                            }
+                            break;
                         }
 
                         // Binary frames fall through and are ignored.
@@ -406,9 +411,9 @@ namespace Seltefen.Core.Service
                         }
                     }
                 }
-                catch (TaskCanceledException)
+                catch (OperationCanceledException)
                 {
-                    _logger.LogError($"TaskCanceledException");
+                    _logger.LogError($"OperationCanceledException");
                     LastStatusText = $"Verbindung getrennt.";
                 }
                 catch (Exception ex)
@@ -422,11 +427,13 @@ namespace Seltefen.Core.Service
                     LastStatusText += " (Wiederholdung in ein paar Sekunden)";
                 }
                 // Clearing ws makes later sends and status checks treat the link as gone until the
-                // next StartConn, unless a newer link has taken its place.
+                // next StartConn, unless a newer link has taken its place. This link's socket is
+                // done with and is released.
                 if (ws != null && this.ws == ws)
                 {
                     this.ws = null;
                 }
+                ws?.Dispose();
             }
         }
 

@@ -143,13 +143,18 @@ namespace Seltefen.Core.Service
                 sw.Restart();
 
                 // Widgets are filtered by role only after the template-21 position is taken, so
-                // that index refers to the unfiltered list.
+                // the position is then taken again from the placeholder's place in the filtered
+                // list; -1 when the role may not see the placeholder.
                 if (RoleID > 1)
                 {
                     selectedMenu.Entries.ForEach((fe) =>
                     {
                         fe.Widgets.RemoveAll(x => !x.RoleIDs.Contains(RoleID));
                     });
+                    if (indexOfLvl2Entry != int.MinValue)
+                    {
+                        indexOrder = selectedMenu.Entries[indexOfLvl2Entry].Widgets.FindIndex(x => x.W2UIMID == indexW2UIMID);
+                    }
                 }
                 
                 foreach(Widget2UIMenu menuWidget in selectedMenu.Entries.SelectMany(x => x.Widgets))
@@ -161,7 +166,7 @@ namespace Seltefen.Core.Service
                 sw.Restart();
 
 
-                if (indexOfLvl2Entry != int.MinValue && indexOrder != int.MinValue)
+                if (indexOfLvl2Entry != int.MinValue && indexOrder >= 0)
                 {
                     LoadAllEnabledWidgets(
                     db,

@@ -547,9 +547,9 @@ namespace Seltefen.Core.Service
             {
                 foreach (var op in ActiveOperators.Where(x => x.Value.customType == "OpTriggerGeoFence"))
                 {
-                    // customGeoUser must hold an integer user id. Parse throws otherwise, and here
-                    // nothing catches it.
-                    if (int.Parse((op.Value as LogicOpTriggerGeoFence).customGeoUser) == AuthUserID)
+                    // customGeoUser must hold an integer user id. An operator without one never
+                    // fires, and the other operators still do.
+                    if (int.TryParse((op.Value as LogicOpTriggerGeoFence).customGeoUser, out int geoUser) && geoUser == AuthUserID)
                     {
                         // The fence state picks the output, for example state 1 follows output_1.
                         FollowLinks(op.Value, null, new List<string>() { "output_" + FenceState.ToString() });
@@ -591,10 +591,9 @@ namespace Seltefen.Core.Service
                 {
                     var links = ActiveOperatorLinks.Values.Where(x => x.LogicID == lo.LogicID && x.fromOperator == lo.OperatorKey && x.fromConnector == outA.Key).ToList();
 
-                    // The lambda is async, so Parallel.ForEach returns once each branch reaches
-                    // its first await. FollowLinks can therefore complete before deeper operators
-                    // have run.
-                    Parallel.ForEach(links, async (aLink) =>
+                    // Each branch runs on the thread pool, and all of them are awaited, so
+                    // FollowLinks completes only after deeper operators have run.
+                    await Task.WhenAll(links.Select(aLink => Task.Run(async () =>
                     {
                         if (aLink != null)
                         {
@@ -616,9 +615,14 @@ namespace Seltefen.Core.Service
                                     await FollowLinks(targetOP, allOPCommandOfCurrentLogic, res.Item2, res.Item3, appendValue2DictKey);
                                     if (appendValue2DictKey != null && !String.IsNullOrWhiteSpace(res.Item3))
                                     {
-                                        if (!LastValuesChain.ContainsKey(appendValue2DictKey))
+                                        // Parallel branches share the list, so it is created and
+                                        // filled under a lock.
+                                        lock (LastValuesChain)
                                         {
-                                            LastValuesChain[appendValue2DictKey] = new List<string>();
+                                            if (!LastValuesChain.ContainsKey(appendValue2DictKey))
+                                            {
+                                                LastValuesChain[appendValue2DictKey] = new List<string>();
+                                            }
                                         }
                                         string val = res.Item3;
                                         // Only operator types that expose a WidgetValueTypes
@@ -639,12 +643,15 @@ namespace Seltefen.Core.Service
                                             }
 
                                         }
-                                        LastValuesChain[appendValue2DictKey].Add(val);
+                                        lock (LastValuesChain)
+                                        {
+                                            LastValuesChain[appendValue2DictKey].Add(val);
+                                        }
                                     }
                                 }
                             }
                         }
-                    });
+                    })));
                 }
             }
         }
@@ -789,6 +796,9 @@ namespace Seltefen.Core.Service
                         {
                             if (injectValue != null)
                             {
+                                // The loaded operator serves every run, so the value goes into a
+                                // copy of it.
+                                push = JObject.FromObject(push).ToObject<LogicOpCommandPush>();
                                 push.customPushContent = push.customPushContent.Replace("###VALUE###", injectValue as string);
                                 push.customPushTitel = push.customPushTitel.Replace("###VALUE###", injectValue as string);
                             }
@@ -813,14 +823,17 @@ namespace Seltefen.Core.Service
                         if (allOPCommandOfCurrentLogic != null)
                         {
                             // The command has already run in this traversal, so the chain stops
-                            // here.
-                            if (!allOPCommandOfCurrentLogic.Contains(fin))
+                            // here. Parallel branches share the list, hence the lock.
+                            lock (allOPCommandOfCurrentLogic)
                             {
-                                return new Tuple<bool, List<string>, string>(false, null, null);
-                            }
-                            else
-                            {
-                                allOPCommandOfCurrentLogic.Remove(fin);
+                                if (!allOPCommandOfCurrentLogic.Contains(fin))
+                                {
+                                    return new Tuple<bool, List<string>, string>(false, null, null);
+                                }
+                                else
+                                {
+                                    allOPCommandOfCurrentLogic.Remove(fin);
+                                }
                             }
                         }
                         var cmd = lo as LogicOpCommand;
@@ -1229,9 +1242,8 @@ namespace Seltefen.Core.Service
                 foreach (var op2 in op)
                 {
                     var op3 = op2.Value as LogicOpTriggerAlexaInfo;
-                    // Each trigger is awaited. Because of the parallel branches in FollowLinks,
-                    // values appended after the first await can still be missing when the text is
-                    // joined.
+                    // Each trigger is awaited, and FollowLinks awaits all its branches, so every
+                    // value is in the list when the text is joined.
                     await FollowLinks(op3, null, null, null, req.IntentName).ConfigureAwait(false);
                 }
                 if (LastValuesChain.ContainsKey(req.IntentName))

@@ -89,9 +89,9 @@ namespace Seltefen.Core.Service
                     var Letztes = GetLatest (_LogsDB, Key);
                     if (Letztes != null)
                     {
-                        // Compares magnitudes, so the sign of the value or of Hysterese has no
-                        // effect. Example: last -5 and new 5 give a difference of 0.
-                        var Unterschied = Math.Abs(Math.Abs (Letztes.ValAsDec.Value) - Math.Abs (Val));
+                        // The sign of Hysterese has no effect. Example: last -5 and new 5 give a
+                        // difference of 10.
+                        var Unterschied = Math.Abs(Letztes.ValAsDec.Value - Val);
                         if (Unterschied > Math.Abs (Hysterese) )
                         {
                             if (Math.Abs(Hysterese) == 0) // = keine Hysterese erlaubt, Wert muss genau gleich sein
@@ -130,7 +130,7 @@ namespace Seltefen.Core.Service
                     var Letztes = GetLatest (_LogsDB, Key);
                     if (Letztes != null)
                     {
-                        var Unterschied = (decimal)Math.Abs(Math.Abs ((decimal)Letztes.ValAsInt.Value) - (decimal)Math.Abs (Val));
+                        var Unterschied = (decimal)Math.Abs((decimal)Letztes.ValAsInt.Value - (decimal)Val);
                         if (Unterschied > Math.Abs (Hysterese))
                         {
                             if (Math.Abs(Hysterese) == 0) // = keine Hysterese erlaubt, Wert muss genau gleich sein

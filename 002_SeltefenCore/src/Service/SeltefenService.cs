@@ -521,9 +521,13 @@ namespace Seltefen.Core.Service
 
             if (_websocketCollection == null)
                 return;
-            // The async lambda is not awaited, so this method returns before the sends finish. A
-            // socket that reports itself disposed is removed from the shared collection.
-            this._websocketCollection.ForEach(async socket =>
+            // The sends go to a copy taken under the lock that the WebSocket endpoint adds and
+            // removes under. The async lambda is not awaited, so this method returns before the
+            // sends finish. A socket that reports itself disposed is removed from the shared
+            // collection.
+            List<WebSocket> sockets;
+            lock (this._websocketCollection) sockets = this._websocketCollection.ToList();
+            sockets.ForEach(async socket =>
             {
                 try
                 {
@@ -532,11 +536,11 @@ namespace Seltefen.Core.Service
                 }
                 catch (System.ObjectDisposedException)
                 {
-                    this._websocketCollection.Remove(socket);
+                    lock (this._websocketCollection) this._websocketCollection.Remove(socket);
                 }
-                catch (System.InvalidOperationException ex)
+                catch (Exception ex)
                 {
-                    _logger?.LogError("InvalidOperationException on Seltefen-Service-BroadcastToClient: " + ex.Message);
+                    _logger?.LogError(ex.GetType().Name + " on Seltefen-Service-BroadcastToClient: " + ex.Message);
                 }
             });
         }

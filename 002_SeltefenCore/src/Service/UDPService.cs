@@ -30,26 +30,28 @@ namespace Seltefen.Core.Service
             {
                 while (true)
                 {
-                    // The hostname is read again each time the socket is reopened, so a changed
-                    // configuration value takes effect after a restart of the listener.
-                    string Hostname = "0";
-                    //Hostname ist der Rückgabewert, wenn kein spezieller Hostname gesetzt wird, wird "0" verwendet
-                    using (var scope = _serviceProvider.CreateScope())
+                    // A port still held by another socket or an unreachable database ends only
+                    // this pass: the error is written out and the loop tries again after the pause.
+                    try
                     {
-                        DBCoreContext _db = scope.ServiceProvider.GetRequiredService<DBCoreContext>();
-                        var vall = _db.Configurations.FirstOrDefault(x => x.ConfigID == 29);
-                        if (vall != null && !string.IsNullOrWhiteSpace(vall.Value))
-                            Hostname = vall.Value;
-                    }
-                    bool done = false;
-                    // Disposing the client at the end of this block frees the port before the loop
-                    // binds it again.
-                    using (UdpClient listener = new UdpClient(listenPort))
-                    {
-                        IPEndPoint groupEP = new IPEndPoint(IPAddress.Any, listenPort);
-
-                        try
+                        // The hostname is read again each time the socket is reopened, so a changed
+                        // configuration value takes effect after a restart of the listener.
+                        string Hostname = "0";
+                        //Hostname ist der Rückgabewert, wenn kein spezieller Hostname gesetzt wird, wird "0" verwendet
+                        using (var scope = _serviceProvider.CreateScope())
                         {
+                            DBCoreContext _db = scope.ServiceProvider.GetRequiredService<DBCoreContext>();
+                            var vall = _db.Configurations.FirstOrDefault(x => x.ConfigID == 29);
+                            if (vall != null && !string.IsNullOrWhiteSpace(vall.Value))
+                                Hostname = vall.Value;
+                        }
+                        bool done = false;
+                        // Disposing the client at the end of this block frees the port before the loop
+                        // binds it again.
+                        using (UdpClient listener = new UdpClient(listenPort))
+                        {
+                            IPEndPoint groupEP = new IPEndPoint(IPAddress.Any, listenPort);
+
                             while (!done)
                             {
                                 // The call blocks until a datagram arrives. groupEP is overwritten
@@ -69,10 +71,10 @@ namespace Seltefen.Core.Service
                                 }
                             }
                         }
-                        catch (Exception exception)
-                        {
-                            Console.WriteLine(exception.ToString());
-                        }
+                    }
+                    catch (Exception exception)
+                    {
+                        Console.WriteLine(exception.ToString());
                     }
                     await Task.Delay(5000); // passiert nur im Notfall, wenn listening Abbruch, und grade keine Listener wird er nochmal aufgestartet
                 }
