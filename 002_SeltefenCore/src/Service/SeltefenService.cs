@@ -562,7 +562,7 @@ namespace Seltefen.Core.Service
                 // for the next tick, and every value is written at most once.
                 if (CommandTemplate.LastValueCache.TryRemove(commandTemplateID, out LastValueCacheItem itm))
                 {
-                    cache2copy.Add(new LastValueCacheItem(itm.Item1, itm.Item2, itm.OldValue, itm.CommandTemplateID));
+                    cache2copy.Add(new LastValueCacheItem(itm.NewValue, itm.SentDate, itm.OldValue, itm.CommandTemplateID));
                 }
             }
 

@@ -57,7 +57,7 @@ namespace Seltefen.Base.Models.DB
                 // ID has an entry.
                 if (LastValueCache.TryGetValue(CommandTemplateID, out var item))
                 {
-                    return item.Item1;
+                    return item.NewValue;
                 }
                 return _lastValue;
             }
@@ -82,7 +82,7 @@ namespace Seltefen.Base.Models.DB
                 {
                     ///Only return new date if new value != old value
                     if (item.NewValue != item.OldValue)
-                        return item.Item2;
+                        return item.SentDate;
                 }
                 // Reached on a cache miss, or when the cached new and old values are equal.
                 return _lastValueChanged;
@@ -125,9 +125,5 @@ namespace Seltefen.Base.Models.DB
         public DateTime SentDate { get; set; }
 
         public long CommandTemplateID { get; set; }
-
-        public string Item1 => NewValue;
-
-        public DateTime Item2 => SentDate;
     }
 }
