@@ -1,6 +1,7 @@
 using Seltefen.Base.Models;
 using Seltefen.Base.Models.DB;
 using Seltefen.Base.Models.DBContext;
+using Seltefen.Base.Models.Widgets;
 using Microsoft.AspNetCore.Mvc.ViewFeatures;
 using Microsoft.EntityFrameworkCore;
 using System;
@@ -415,7 +416,7 @@ IsUseableForUser = false
             var hideIcon = icon.Contains("-on") ? icon.Replace("-on", "-off") : icon.Replace("-off", "-on");
             var w = new Widget()
             {
-                WidgetTemplateID = 3,
+                WidgetTemplateID = (int)WidgetTypes.TextWert3,
                 Configs = CreateWidgetConfig(new Dictionary<int, string>(){ { 1, name }, { 2, icon },
                                                                                     {3 , suffix},{4, overwriteOnTxt}, {5, overwriteOffTxt}, { 6, hideIcon} })
             };
@@ -434,9 +435,9 @@ IsUseableForUser = false
             var hideIcon = icon.Contains("-on") ? icon.Replace("-on", "-off") : icon.Replace("-off", "-on");
             var w = new Widget()
             {
-                WidgetTemplateID = 3,
+                WidgetTemplateID = (int)WidgetTypes.TextWert3,
                 Configs = CreateWidgetConfig(new Dictionary<int, string>(){ { 1, name }, { 2, icon },
-                                                                                    {3 , suffix},{4, overwriteOnTxt}, {5, overwriteOffTxt}, { 6, hideIcon},{7, optionsMapper7} })
+                                                                                    {3 , suffix},{4, overwriteOnTxt}, {5, overwriteOffTxt}, { 6, hideIcon},{(int)WidgetConfigIDs.OptionsMapper, optionsMapper7} })
             };
             w.AssignedReceiveCommands = CreateWidget2ReceiveCommand(db, w, PluginTypeName, new() { ReceiveCommand }, DeviceID);
             return w;
@@ -489,7 +490,7 @@ IsUseableForUser = false
             // Template 1: key 1 is the title and key 2 the teaser, which is dropped when null.
             var w = new Widget()
             {
-                WidgetTemplateID = 1,
+                WidgetTemplateID = (int)WidgetTypes.Text1,
                 Configs = CreateWidgetConfig(new Dictionary<int, string>() { { 1, title }, { 2, text} })
             };
             return w;
@@ -499,7 +500,7 @@ IsUseableForUser = false
             // Template 5: the link target (key 3) is not set, so none is stored.
             var w = new Widget()
             {
-                WidgetTemplateID = 5,
+                WidgetTemplateID = (int)WidgetTypes.Link5,
                 Configs = CreateWidgetConfig(new Dictionary<int, string>() { { 1, title }, { 2, url }})
             };
             return w;

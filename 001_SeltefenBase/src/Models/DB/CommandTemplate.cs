@@ -10,7 +10,7 @@ namespace Seltefen.Base.Models.DB
         {
             ReadOnly = false;
             NeededValueType = WidgetValueTypes.TrueOrFalse;
-            LogicModes = 7;
+            LogicModes = (int)LogicModesEnum.ManualAndCommandAndLogic;
         }
 
         [Key]
