@@ -243,13 +243,12 @@ IsUseableForUser = false
 
 
             };
-            var c = 0;
             // Within each ID group, Skip(1) leaves only the extra entries. With three templates
             // sharing ID 20, the count is 2, and any count above zero aborts. Template IDs must be
             // unique because the Fastgen helpers and the stored widgets refer to them.
-            if ((c = (from s in wds
-                      group s by s.WidgetTemplateID into grp
-                      select grp.Skip(1)).SelectMany(s => s).Count()) > 0)
+            if ((from s in wds
+                 group s by s.WidgetTemplateID into grp
+                 select grp.Skip(1)).SelectMany(s => s).Count() > 0)
             {
                 throw new Exception("Error duplicate WidgetTemplateID found!");
             }

@@ -1,5 +1,3 @@
-using System.IO;
-
 namespace Seltefen.Base.Models.Settings
 {
     public class PluginInfo
@@ -20,12 +18,7 @@ namespace Seltefen.Base.Models.Settings
 
         public string GetAssemblyFilename()
         {
-
-            // Path.Combine with a single argument returns it unchanged, so "Foo" gives "Foo.dll"
-            // with no folder.
-            string sourcePath = Path.Combine(AssemblyName + ".dll");
-            return sourcePath;
-
+            return AssemblyName + ".dll";
         }
 
 
