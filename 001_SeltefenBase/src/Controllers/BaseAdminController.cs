@@ -32,10 +32,10 @@ namespace Seltefen.Base.Controllers
         }
 
         
-        protected string getVersion(System.Type assembly)
+        protected string getVersion(System.Type type)
         {
             // Throws when the assembly has no file version attribute.
-            return assembly.GetTypeInfo().Assembly.GetCustomAttribute<AssemblyFileVersionAttribute>().Version;
+            return type.GetTypeInfo().Assembly.GetCustomAttribute<AssemblyFileVersionAttribute>().Version;
         }
 
         public override void OnActionExecuting(ActionExecutingContext context)

@@ -24,9 +24,9 @@ namespace Seltefen.Base.Helper
             return utcDatetime.AddHours(TimeZoneDiff);
         }
 
-        public static DateTime ToUTCDT(this DateTime utcDatetime)
+        public static DateTime ToUTCDT(this DateTime localDatetime)
         {
-            return utcDatetime.AddHours(-TimeZoneDiff);
+            return localDatetime.AddHours(-TimeZoneDiff);
         }
 
         /// <summary>
