@@ -26,7 +26,7 @@ public static class ImageHelper {
 
     public static async Task<String> ResizeImageFromUrlAsync(string url, int size = 150, int quality = 75) {
         try {
-            #region [setup charset]
+            #region [setup data url prefix]
             string imgstart = "data:image/jpeg;base64,";
             // The prefix is picked by a substring of the url. If both ".png" and ".gif" appear,
             // ".gif" wins. It is used only when size is 0, since resized output is always jpeg.

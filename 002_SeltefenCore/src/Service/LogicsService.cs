@@ -38,7 +38,7 @@ namespace Seltefen.Core.Service
     public class LogicsService : ILogicsService
     {
 
-        public static int TmpActiveLogics = 0;
+        public static int ActiveLogicsCount = 0;
         private Timer tickerSecond;
         private ISeltefenService _service;
         private Microsoft.Extensions.Logging.ILogger _logger;
@@ -63,7 +63,7 @@ namespace Seltefen.Core.Service
                 this._logger = loggerFactory.CreateLogger<LogicsService>();
             }
             // Registers legacy code pages such as 1251 and 1254 so they can be requested by
-            // number. .NET 6 does not include them without this provider.
+            // number. .NET does not include them without this provider.
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance); // <- use windows-1252 etc.
             Encoding.GetEncoding(1251);
             Encoding.GetEncoding(1254);
@@ -147,7 +147,7 @@ namespace Seltefen.Core.Service
             cmdtpl.Command = le.GetCommandString;
             cmdtpl.LogicModes = (int)LogicModesEnum.ManualAndCommandAndLogic;
             cmdtpl.Name = le.LogicName;
-            // Stored as lowercase "true" or "false", to match the BOOL value type.
+            // Stored as lowercase "true" or "false", to match the TrueOrFalse value type.
             cmdtpl.LastValue = le.Enabled.ToString().ToLower();
             cmdtpl.LastValueChanged = DateTime.UtcNow;
             cmdtpl.NeededValueType = WidgetValueTypes.TrueOrFalse;
@@ -181,12 +181,12 @@ namespace Seltefen.Core.Service
 
                 // Counts every enabled logic that has data, including those whose JSON fails to
                 // load below.
-                LogicsService.TmpActiveLogics = 0;
+                LogicsService.ActiveLogicsCount = 0;
                 foreach (var activeConfiguration in GetAll(true)) //only deal with active configurations!
                 {
                     if (!String.IsNullOrEmpty(activeConfiguration.Data))
                     {
-                        LogicsService.TmpActiveLogics++;
+                        LogicsService.ActiveLogicsCount++;
                         try
                         {
 
@@ -388,17 +388,17 @@ namespace Seltefen.Core.Service
                             //Links
                             foreach (JToken member in ((JObject)logicJson.links).Children())
                             {
-                                string operatorKey = activeConfiguration.LogicID.ToString() + "-" + ((JProperty)member).Name;
-                                var operatorValue = ((JProperty)member).Value;
-                                if (operatorValue != null)
+                                string linkKey = activeConfiguration.LogicID.ToString() + "-" + ((JProperty)member).Name;
+                                var linkValue = ((JProperty)member).Value;
+                                if (linkValue != null)
                                 {
-                                    var op = operatorValue.ToObject<LogicLink>();
-                                    op.LogicID = activeConfiguration.LogicID; //save outside json for easy query
+                                    var link = linkValue.ToObject<LogicLink>();
+                                    link.LogicID = activeConfiguration.LogicID; //save outside json for easy query
                                     // Links from an operator to itself are dropped, so an operator
                                     // cannot trigger itself directly.
-                                    if (op.fromOperator != op.toOperator)
+                                    if (link.fromOperator != link.toOperator)
                                     {
-                                        var res = ActiveOperatorLinks.TryAdd(operatorKey, op);
+                                        var res = ActiveOperatorLinks.TryAdd(linkKey, link);
                                         if (!res) { throw new Exception("LOGICSERVICE ActiveOperators.TryAdd failed, should never happens!"); }
                                     }
                                 }
@@ -456,8 +456,9 @@ namespace Seltefen.Core.Service
                         // seconds, up to 24 hours. For example, start 06:00 with interval 1800
                         // hits 06:00, 06:30, 07:00 and so on until 24:00.
                         TimeSpan x = new TimeSpan(op2.customStarttime.Ticks);
-                        // The list is rebuilt on every tick and takes up to 86400 / customInterval
-                        // steps, so a small interval makes each tick do more work.
+                        // The hit times are stepped through again on every tick, up to
+                        // 86400 / customInterval steps, so a small interval makes each tick do
+                        // more work.
                         while (x.TotalHours <= 24)
                         {
                             if (timeNow == x)
@@ -626,9 +627,9 @@ namespace Seltefen.Core.Service
                                         }
                                         string val = res.Item3;
                                         // Only operator types that expose a WidgetValueTypes
-                                        // property named customNvt get spoken formatting. A DOUBLE
-                                        // of "21.5" becomes "21,5", and a BOOL of "true" becomes
-                                        // "Ja".
+                                        // property named customNvt get spoken formatting. A Decimal
+                                        // of "21.5" becomes "21,5", and a TrueOrFalse of "true"
+                                        // becomes "Ja".
                                         if (targetOP.GetType().GetProperty("customNvt") != null)
                                         {
                                             PropertyInfo pInfo = targetOP.GetType().GetProperty("customNvt", typeof(WidgetValueTypes));
@@ -817,7 +818,7 @@ namespace Seltefen.Core.Service
                     case "OpCommand":
                         // Same key format as in ActiveOperators, for example "7-operator3" for
                         // logic 7.
-                        string fin = lo.LogicID + "-" + lo.OperatorKey;
+                        string commandKey = lo.LogicID + "-" + lo.OperatorKey;
                         // When no list is given, for example on a direct call to ExamineOp, the
                         // command always runs.
                         if (allOPCommandOfCurrentLogic != null)
@@ -826,13 +827,13 @@ namespace Seltefen.Core.Service
                             // here. Parallel branches share the list, hence the lock.
                             lock (allOPCommandOfCurrentLogic)
                             {
-                                if (!allOPCommandOfCurrentLogic.Contains(fin))
+                                if (!allOPCommandOfCurrentLogic.Contains(commandKey))
                                 {
                                     return new Tuple<bool, List<string>, string>(false, null, null);
                                 }
                                 else
                                 {
-                                    allOPCommandOfCurrentLogic.Remove(fin);
+                                    allOPCommandOfCurrentLogic.Remove(commandKey);
                                 }
                             }
                         }

@@ -25,7 +25,7 @@ namespace Seltefen.Core.Service
             _loggerFactory = loggerFactory;
             if (loggerFactory != null)
             {
-                _logger = loggerFactory.CreateLogger<LogicsService>();
+                _logger = loggerFactory.CreateLogger<PersistentLogService>();
             }
         }
 

@@ -34,7 +34,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             var licCode = _authService.GetLicData(1, out _);
             // A null licence code is what sets the premium flag; the out value is discarded.
             ViewBag.IsPremium = licCode == null;
-            ViewBag.TmpActiveLogics = Seltefen.Core.Service.LogicsService.TmpActiveLogics;
+            ViewBag.ActiveLogicsCount = Seltefen.Core.Service.LogicsService.ActiveLogicsCount;
             return View(service.LogicsService.GetAll(false));
         }
         public IActionResult Detail(int id)
