@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
-using System.Text.Json;
 
 namespace Seltefen.Core.Helper
 {

@@ -1,10 +1,8 @@
-using System.Transactions;
 using Seltefen.Base.Interfaces;
 using Seltefen.Base.Models.DB;
 using Seltefen.Base.Models.DBContext;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
-using Microsoft.VisualBasic;
 
 namespace Seltefen.Core.Service
 {
@@ -39,8 +37,7 @@ namespace Seltefen.Core.Service
         /// </summary>
         public IDBLogsContext GetLogsDatabase()
         {
-            IDBLogsContext _LogsDB = new DBLogsContext(_DBFilename, _loggerFactory);
-            return _LogsDB;
+            return new DBLogsContext(_DBFilename, _loggerFactory);
         }
         public int CountLogs()
         {
@@ -66,8 +63,7 @@ namespace Seltefen.Core.Service
         /// </summary>
         private LogEntry? GetLatest(IDBLogsContext dblog, string key)
         {
-            LogEntry? retval = dblog.Logs.Where(x => x.Key == key).OrderByDescending(x => x.InsertDate).FirstOrDefault();
-                return retval;
+            return dblog.Logs.Where(x => x.Key == key).OrderByDescending(x => x.InsertDate).FirstOrDefault();
         }
 
         /// <summary>
@@ -130,7 +126,7 @@ namespace Seltefen.Core.Service
                     var Letztes = GetLatest (_LogsDB, Key);
                     if (Letztes != null)
                     {
-                        var Unterschied = (decimal)Math.Abs((decimal)Letztes.ValAsInt.Value - (decimal)Val);
+                        var Unterschied = Math.Abs((decimal)Letztes.ValAsInt.Value - Val);
                         if (Unterschied > Math.Abs (Hysterese))
                         {
                             if (Math.Abs(Hysterese) == 0) // = keine Hysterese erlaubt, Wert muss genau gleich sein

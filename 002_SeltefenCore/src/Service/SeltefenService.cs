@@ -445,11 +445,11 @@ namespace Seltefen.Core.Service
 
             using (IDBCoreContext db = this.GetCoreDatabase())
             {
-                if (cmd.Type == "Core" && cmd.Command.StartsWith("CoreCmdEnabledDisableLogic"))
+                if (cmd.Type == "Core" && cmd.Command.StartsWith(LogicEntry.CoreCmdEnabledDisableLogic))
                 {
                     // The text after the prefix is the logic ID, so "CoreCmdEnabledDisableLogic42"
                     // targets logic 42. A suffix that does not parse is ignored.
-                    if (long.TryParse(cmd.Command.Replace("CoreCmdEnabledDisableLogic", ""), out long LogicID))
+                    if (long.TryParse(cmd.Command.Replace(LogicEntry.CoreCmdEnabledDisableLogic, ""), out long LogicID))
                     {
                         var logicItm = db.Logics.FirstOrDefault(x => x.LogicID == LogicID);
                         if (logicItm != null)
