@@ -45,18 +45,16 @@ namespace Seltefen.Core.Service
 
                 sw.Restart();
                     
-                List<UIMenuLvl1Entry> ltl = null;
-
-                ltl = db.Lvl1Entries.OrderBy(x => x.Order).ToList();
+                List<UIMenuLvl1Entry> leftMenu = db.Lvl1Entries.OrderBy(x => x.Order).ToList();
 
                 // Role IDs 1 and below see every menu. Higher roles see only entries that list
                 // their role.
                 if (RoleID > 1)
                 {
-                    ltl.RemoveAll(x => !x.RoleIDs.Contains(RoleID));
+                    leftMenu.RemoveAll(x => !x.RoleIDs.Contains(RoleID));
                 }
 
-                page.leftMenu = ltl;
+                page.leftMenu = leftMenu;
 
                 _logger.LogInformation("DB Left Menu " + sw.ElapsedMilliseconds + "ms");
 
@@ -118,12 +116,6 @@ namespace Seltefen.Core.Service
                     if(widget.Widget != null)
                     {
                         widget.Widget.WidgetTemplate = _service.WidgetTemplates.FirstOrDefault(x => x.WidgetTemplateID == widget.Widget.WidgetTemplateID);
-
-                        List<CommandTemplate> cmdTpls = allCmdTpls.Where(x =>
-                            widget.Widget.AssignedSendCommands.Select(i => i.CommandTemplateID).Contains(x.CommandTemplateID)
-                            ||
-                            widget.Widget.AssignedReceiveCommands.Select(i => i.CommandTemplateID).Contains(x.CommandTemplateID)
-                        ).ToList();
 
                         if (widget.Widget.WidgetTemplateID == 21)
                         {
@@ -216,11 +208,6 @@ namespace Seltefen.Core.Service
                 .Include(x => x.Configs).Where(x => x.HideFromEnabledWidgets == false && x.WidgetTemplateID == 20 && x.AssignedReceiveCommands.Count > 0).ToList())
                     {
                         w.WidgetTemplate = _service.WidgetTemplates.FirstOrDefault(x => x.WidgetTemplateID == w.WidgetTemplateID);
-                        List<CommandTemplate> cmdTpls = allCmdTpls.Where(x =>
-                            w.AssignedSendCommands.Select(i => i.CommandTemplateID).Contains(x.CommandTemplateID)
-                            ||
-                            w.AssignedReceiveCommands.Select(i => i.CommandTemplateID).Contains(x.CommandTemplateID)
-                        ).ToList();
                         Widget2ReceiveCommand r2c = w.AssignedReceiveCommands.FirstOrDefault();
                         // A device counts as on only when its last value is "true", ignoring case.
                         // Widgets that share the same command template are added once.
@@ -367,36 +354,33 @@ namespace Seltefen.Core.Service
 
                 using (var db = _service.PersistentLogService.GetLogsDatabase())
                 {
-                    dynamic result_old = new ExpandoObject();
+                    dynamic result = new ExpandoObject();
 
-                    result_old.data = new ExpandoObject();
-                    result_old.datetimes = new ExpandoObject();
-                    result_old.data.datasets = new List<object>();
+                    result.data = new ExpandoObject();
+                    result.datetimes = new ExpandoObject();
+                    result.data.datasets = new List<object>();
                     DateTime dt_date = Global.ToLocalDT(DateTime.UtcNow).Date;
                     // The default chart range is the last 12 hours up to now, in local time.
                     DateTime dt_last12h = Global.ToLocalDT(DateTime.UtcNow).AddHours(-12);
                     DateTime last12hto = Global.ToLocalDT(DateTime.UtcNow);
-                    result_old.datetimes.last12hfrom = dt_last12h.ToString("dd.MM.yyyy HH:mm:ss");
-                    result_old.datetimes.last12hto = last12hto.ToString("dd.MM.yyyy HH:mm:ss");
+                    result.datetimes.last12hfrom = dt_last12h.ToString("dd.MM.yyyy HH:mm:ss");
+                    result.datetimes.last12hto = last12hto.ToString("dd.MM.yyyy HH:mm:ss");
 
                     // 24 hours before now: the 12-hour start minus another 12 hours.
-                    string labelsDataForLastDay = dt_last12h.AddHours(-12).ToString("dd.MM.yyyy HH:mm:ss");
-                    result_old.datetimes.last24hfrom = labelsDataForLastDay;
+                    result.datetimes.last24hfrom = dt_last12h.AddHours(-12).ToString("dd.MM.yyyy HH:mm:ss");
 
 
-                    string labelsDataForLastDayTo = last12hto.ToString("dd.MM.yyyy HH:mm:ss");
-                    result_old.datetimes.last24hto = labelsDataForLastDayTo;
+                    result.datetimes.last24hto = last12hto.ToString("dd.MM.yyyy HH:mm:ss");
 
 
 
                     // Today's range ends at 23:59:59 of the current day. Yesterday ends one second
                     // before midnight today.
-                    string labelsDataFormatToday = dt_date.AddDays(1).AddSeconds(-1).ToString("dd.MM.yyyy HH:mm:ss");
-                    result_old.datetimes.todayfrom = dt_date.ToString("dd.MM.yyyy HH:mm:ss");
-                    result_old.datetimes.todayto = labelsDataFormatToday;
+                    result.datetimes.todayfrom = dt_date.ToString("dd.MM.yyyy HH:mm:ss");
+                    result.datetimes.todayto = dt_date.AddDays(1).AddSeconds(-1).ToString("dd.MM.yyyy HH:mm:ss");
 
-                    result_old.datetimes.yesterdayfrom = dt_date.AddDays(-1).ToString("dd.MM.yyyy HH:mm:ss");
-                    result_old.datetimes.yesterdayto = dt_date.AddSeconds(-1).ToString("dd.MM.yyyy HH:mm:ss");
+                    result.datetimes.yesterdayfrom = dt_date.AddDays(-1).ToString("dd.MM.yyyy HH:mm:ss");
+                    result.datetimes.yesterdayto = dt_date.AddSeconds(-1).ToString("dd.MM.yyyy HH:mm:ss");
 
                     DateTime fromFE = dt_last12h;
                     DateTime toFE = last12hto;
@@ -408,9 +392,9 @@ namespace Seltefen.Core.Service
                         toFE = DateTime.Parse(args[1]);
                     }
 
-                    result_old.datetimes.from = fromFE.ToString("dd.MM.yyyy HH:mm:ss");
+                    result.datetimes.from = fromFE.ToString("dd.MM.yyyy HH:mm:ss");
 
-                    result_old.datetimes.to = toFE.ToString("dd.MM.yyyy HH:mm:ss");
+                    result.datetimes.to = toFE.ToString("dd.MM.yyyy HH:mm:ss");
 
                     try
                     {
@@ -422,7 +406,7 @@ namespace Seltefen.Core.Service
                             {
                                 // fill is true only for the exact string "true". Background and
                                 // border share one colour.
-                                result_old.data.datasets.Add(new { label = d.label, borderColor = d.borderColor, pointRadius = d.pointRadius, fill = d.fill == "true" ? true : false, backgroundColor = d.borderColor, data = GenerateData(db, d.key.ToString(), fromFE, toFE) });
+                                result.data.datasets.Add(new { label = d.label, borderColor = d.borderColor, pointRadius = d.pointRadius, fill = d.fill == "true" ? true : false, backgroundColor = d.borderColor, data = GenerateData(db, d.key.ToString(), fromFE, toFE) });
                             }
                         }
                     }
@@ -430,16 +414,16 @@ namespace Seltefen.Core.Service
                     {
                         // Any failure in the config JSON or in loading data results in a single
                         // placeholder dataset.
-                        result_old.data.datasets.Add(new { label = "Einstellungen fehlerhaft" });
+                        result.data.datasets.Add(new { label = "Einstellungen fehlerhaft" });
                     }
-                    w.DataContainer = JsonConvert.SerializeObject(result_old);
+                    w.DataContainer = JsonConvert.SerializeObject(result);
                 }
             }
             else if (w.WidgetTemplateID == 105)
             {
                 using(var db = _service.PersistentLogService.GetLogsDatabase())
                 {
-                    dynamic result_old = new ExpandoObject();
+                    dynamic result = new ExpandoObject();
 
                     try
                     {
@@ -469,8 +453,7 @@ namespace Seltefen.Core.Service
 
 
 
-                            result_old.data = new ExpandoObject();
-                            result_old.data = logs.Select(val => new
+                            result.data = logs.Select(val => new
                             {
                                 label = key2label[val.Key],
                                 date = Global.ToLocalDT(val.InsertDate).ToString("yyyy-MM-dd HH:mm:ss"),
@@ -479,14 +462,14 @@ namespace Seltefen.Core.Service
 
                             // nextpage is always page + 1, even when this page returned fewer than
                             // 10 rows.
-                            result_old.nextpage = page + 1;
+                            result.nextpage = page + 1;
                         }
                     }
                     catch (Exception ex)
                     {
-                        result_old.data = "Einstellungen fehlerhaft. " + ex.Message;
+                        result.data = "Einstellungen fehlerhaft. " + ex.Message;
                     }
-                    w.DataContainer = JsonConvert.SerializeObject(result_old);
+                    w.DataContainer = JsonConvert.SerializeObject(result);
                 }
             }
         }

@@ -26,9 +26,9 @@ namespace Seltefen.Core.Service
             if (userRole == null)
                 userRole = _db.AuthRoles.Add(new AuthRole() { AuthRoleID = 2, Rolename = "Benutzer", IsReadOnly = true }).Entity;
 
-            AuthRole visitorRole = _db.AuthRoles.FirstOrDefault(x => x.AuthRoleID == 3);
+            AuthRole visitorRole = _db.AuthRoles.FirstOrDefault(x => x.AuthRoleID == (int)AuthRoleEnum.Guest);
             if (visitorRole == null)
-                visitorRole = _db.AuthRoles.Add(new AuthRole() { AuthRoleID = 3, Rolename = "Gast", IsReadOnly = true }).Entity;
+                visitorRole = _db.AuthRoles.Add(new AuthRole() { AuthRoleID = (int)AuthRoleEnum.Guest, Rolename = "Gast", IsReadOnly = true }).Entity;
 
             // Each role variable is non-null by now, so this save always runs; it happens before
             // the admin user is added, which references adminRole.
