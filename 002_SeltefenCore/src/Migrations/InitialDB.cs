@@ -398,7 +398,7 @@ namespace Seltefen.Core.Migrations
         }
 
         /// <summary>
-        /// Drops run children first: the four link tables and WidgetConfig hold foreign keys into
+        /// Drops run children first: the three link tables and WidgetConfig hold foreign keys into
         /// CommandTemplates, Widgets and Lvl2Entries, and Lvl2Entries points at Lvl1Entries, so
         /// moving a parent ahead of its dependents can fail with foreign key enforcement on.
         /// </summary>
