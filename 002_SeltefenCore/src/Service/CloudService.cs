@@ -185,8 +185,7 @@ namespace Seltefen.Core.Service
                             ms.Seek(0, SeekOrigin.Begin);
                             using (var reader = new StreamReader(ms, Encoding.UTF8))
                             {
-                                string responseString = await reader.ReadToEndAsync();
-                                data = responseString;
+                                data = await reader.ReadToEndAsync();
                             }
                         }
 
@@ -463,13 +462,9 @@ namespace Seltefen.Core.Service
         public async Task<bool> SendToCloud<T>(ClientWebSocket ws, Transfer<T> dataobj)
         {
             bool sentWasSuccessful = false;
-            var token = CancellationToken.None;
-            var type = WebSocketMessageType.Text;
 
             var BArr = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(dataobj));
-            // This first buffer is replaced at once on the next line by one that wraps BArr.
-            var buffer = new ArraySegment<byte>(new byte[BArr.Length]);
-            buffer = new ArraySegment<byte>(BArr);
+            var buffer = new ArraySegment<byte>(BArr);
 
 
 
@@ -479,7 +474,7 @@ namespace Seltefen.Core.Service
                 if (ws != null && ws.State == WebSocketState.Open)
                 {
                     // endOfMessage is true, so each object goes out as a single text message.
-                    await ws.SendAsync(buffer, type, true, token);
+                    await ws.SendAsync(buffer, WebSocketMessageType.Text, true, CancellationToken.None);
                     sentWasSuccessful = true;
                 }
             }

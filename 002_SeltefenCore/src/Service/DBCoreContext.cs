@@ -117,7 +117,6 @@ public class DBCoreContext : DbContext, IDBCoreContext
     public void DoMigrations()
     {
         Database.Migrate();
-        return;
     }
 
     /// <summary>
@@ -130,7 +129,7 @@ public class DBCoreContext : DbContext, IDBCoreContext
         // they were given.
         foreach (var entry in ChangeTracker.Entries().Where(t => t.State == EntityState.Modified))
         {
-            if ((entry.Entity as BaseEntity) is BaseEntity be)
+            if (entry.Entity is BaseEntity be)
             {
                 be.DTLastUpdate = DateTime.UtcNow;
             }

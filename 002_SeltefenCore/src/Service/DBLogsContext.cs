@@ -51,7 +51,6 @@ public class DBLogsContext : DbContext, IDBLogsContext
     public void DoMigrations()
     {
         Database.Migrate();
-        return;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using Seltefen.Base.Interfaces;
 using Seltefen.Base.Models.Transfer;
+using Seltefen.Web.Models;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using System.Text;
@@ -42,7 +43,7 @@ public class DiagnoseAndUsageService: IDiagnoseAndUsageService
                 {
                     break;
                 }
-                DUData.Exceptions.TryDequeue(out string _tmp);
+                DUData.Exceptions.TryDequeue(out _);
             }
         }
     }
@@ -53,8 +54,8 @@ public class DiagnoseAndUsageService: IDiagnoseAndUsageService
         {
             var _coreContext = scope.ServiceProvider.GetRequiredService<DBCoreContext>();
             var _seltefenService = scope.ServiceProvider.GetService<ISeltefenService>();
-            // ConfigID 13 holds the opt-in flag; only the exact value "1" allows sending.
-            var myConfig = _coreContext.Configurations.FirstOrDefault(x => x.ConfigID == 13);
+            // The usage-data setting holds the opt-in flag; only the exact value "1" allows sending.
+            var myConfig = _coreContext.Configurations.FirstOrDefault(x => x.ConfigID == ConfigVars.SendUsageStats);
             if (myConfig != null && myConfig.Value == "1")
             {
 
@@ -63,9 +64,6 @@ public class DiagnoseAndUsageService: IDiagnoseAndUsageService
                 {
                     DUData.LoadedPlugins = _seltefenService.PluginsLoaded.Select(s => s.GetType().Namespace + " " + s.Version).ToList();
                 }
-                var ds = _coreContext.Configurations.FirstOrDefault(x => x.ConfigID == 26);
-                // ds and myDS are read but not included in the request.
-                var myDS = ds != null && ds.Value != null ? ds.Value : "?";
 
                 using (var client = new HttpClient())
                 {

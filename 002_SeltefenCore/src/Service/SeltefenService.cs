@@ -9,6 +9,7 @@ namespace Seltefen.Core.Service
     using Seltefen.Base.Models.Settings;
     using Seltefen.Base.Service;
     using Seltefen.Core.Helper;
+    using Seltefen.Web.Models;
     using Microsoft.AspNetCore.Hosting;
     using Microsoft.EntityFrameworkCore;
     using Microsoft.Extensions.DependencyInjection;
@@ -138,7 +139,7 @@ namespace Seltefen.Core.Service
 
             // Migrations run before any other context is opened, so the seeding below sees the
             // current schema.
-            using (DBCoreContext db = new DBCoreContext(__DBFilename, _loggerFactory))
+            using (DBCoreContext db = new DBCoreContext(DBFilename, _loggerFactory))
             {
                 db.DoMigrations();
             }
@@ -194,7 +195,7 @@ namespace Seltefen.Core.Service
             }
 
             //      IP for NOTIFY
-            if (Config.GetConfig(26, "0") == null)
+            if (Config.GetConfig(Enums.Config.SERVER_PUBLICIP, "0") == null)
             {
                 bool ipFetched = false;
                 try
@@ -204,8 +205,8 @@ namespace Seltefen.Core.Service
                     {
                         if (ip.AddressFamily == AddressFamily.InterNetwork)
                         {
-                            string ipConfig = $"{ip.ToString()}{":5111"}";
-                            Config.AddConfig(new Configuration() { ConfigID = 26, Type = "Core", Key = "CoreIP", Value = ipConfig, ValueType = Configuration.CfgValueType.Textfield });
+                            string ipConfig = $"{ip}:5111";
+                            Config.AddConfig(new Configuration() { ConfigID = Enums.Config.SERVER_PUBLICIP, Type = "Core", Key = "CoreIP", Value = ipConfig, ValueType = Configuration.CfgValueType.Textfield });
                             ipFetched = true;
                             break;
                         }
@@ -214,7 +215,7 @@ namespace Seltefen.Core.Service
                 catch (Exception ew) { this.AddLog("Core init error", "IP-Adresse nicht auslesbar", ew.Message); }
                 if (!ipFetched)
                 {
-                    Config.AddConfig(new Configuration() { ConfigID = 26, Type = "Core", Key = "CoreIP", Value = "127.0.0.1:5111", ValueType = Configuration.CfgValueType.Textfield });
+                    Config.AddConfig(new Configuration() { ConfigID = Enums.Config.SERVER_PUBLICIP, Type = "Core", Key = "CoreIP", Value = "127.0.0.1:5111", ValueType = Configuration.CfgValueType.Textfield });
                 }
             }
             // The cloud is reinitialised only after the core config entries above have been added.
@@ -367,12 +368,12 @@ namespace Seltefen.Core.Service
         public IDBCoreContext GetCoreDatabase()
         {
             // Each call returns a new context that the caller must dispose.
-            return new DBCoreContext(__DBFilename, this._loggerFactory);
+            return new DBCoreContext(DBFilename, this._loggerFactory);
         }
 
         public void OverwriteDBFilename(string dbfullpath)
         {
-            this.__DBFilename = dbfullpath;
+            this.DBFilename = dbfullpath;
         }
 
         public void AddWidgetTemplate(WidgetTemplate wt2insert)
@@ -385,7 +386,7 @@ namespace Seltefen.Core.Service
                 this.WidgetTemplates.Add(wt2insert);
         }
 
-        private string __DBFilename { get; set; }
+        private string DBFilename { get; set; }
 
         public List<List<string>> LastLogs { get; set; }
         public bool isFirstAppLaunch { get; set; }
@@ -507,7 +508,7 @@ namespace Seltefen.Core.Service
 
             // The newest value for a template replaces any unflushed one. Thirty commands for one
             // template within a 10 second window become a single database write.
-            CommandTemplate.LastValueCache.AddOrUpdate(base_cmd.CommandTemplateID, itm, (k, v) => v = itm);
+            CommandTemplate.LastValueCache.AddOrUpdate(base_cmd.CommandTemplateID, itm, (k, v) => itm);
         }
 
         public void BroadcastToClient(string command)
@@ -516,8 +517,7 @@ namespace Seltefen.Core.Service
             var messageType = WebSocketMessageType.Text;
 
             byte[] send = Encoding.UTF8.GetBytes(command);
-            var buffer = new ArraySegment<byte>(new byte[4096]);
-            buffer = new ArraySegment<byte>(send);
+            var buffer = new ArraySegment<byte>(send);
 
             if (_websocketCollection == null)
                 return;

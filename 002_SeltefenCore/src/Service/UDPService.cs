@@ -57,7 +57,6 @@ namespace Seltefen.Core.Service
                                 // The call blocks until a datagram arrives. groupEP is overwritten
                                 // with the sender, so the reply goes back to it.
                                 byte[] bytes = listener.Receive(ref groupEP); // #3 warten auf Bytes
-                                var Ipaddress = groupEP.ToString(); // von welcher IP
                                 var Frage = System.Text.Encoding.ASCII.GetString(bytes, 0, bytes.Length); // bytes to string
                                 // Only the exact ASCII text is answered. Anything else is ignored
                                 // and the loop keeps listening.
