@@ -113,13 +113,13 @@ namespace Seltefen.Web.Helper
                 {
                     foreach (var kv in dictRep.OrderByDescending(x => x.Key.Length))
                     {
-                        appendsecondState = CheckReplacementChecker(wc, kv.Key, kv.Value);
+                        appendsecondState = ReplaceIfStartsWith(wc, kv.Key, kv.Value);
                         if (appendsecondState != null)
                         {
                             return appendsecondState;
                         }
                     }
-                    appendsecondState = CheckReplacementChecker(wc, "fa-", "icon-switch-on");
+                    appendsecondState = ReplaceIfStartsWith(wc, "fa-", "icon-switch-on");
                     if (appendsecondState != null)
                     {
                         break;
@@ -129,7 +129,7 @@ namespace Seltefen.Web.Helper
             return appendsecondState;
         }
 
-        private string CheckReplacementChecker(WidgetConfig wc, string from, string to)
+        private string ReplaceIfStartsWith(WidgetConfig wc, string from, string to)
         {
             if (wc.Value.StartsWith(from))
             {

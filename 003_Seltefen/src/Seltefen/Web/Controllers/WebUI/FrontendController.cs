@@ -77,7 +77,7 @@ namespace Seltefen.Web.Controllers.WebUI
 				ViewBag.EditMode = editmode2;
 
 				var onlyWidgets = new List<Widget>();
-				var widgeCounts = new Dictionary<int, int>();
+				var widgetCounts = new Dictionary<int, int>();
 				using (var context = service.GetCoreDatabase())
 				{
 					onlyWidgets = context.Widgets
@@ -85,13 +85,13 @@ namespace Seltefen.Web.Controllers.WebUI
 						.OrderBy(o => o.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 1).Value)
 						.ToList();
 
-					widgeCounts = context.Widget2UIMenus.Where(w => w.Widget != null).GroupBy(g => g.Widget.WidgetID).Select(x => new { WidgetID = x.Key, Count = x.Count() }).ToDictionary(x => x.WidgetID, x => x.Count);
+					widgetCounts = context.Widget2UIMenus.Where(w => w.Widget != null).GroupBy(g => g.Widget.WidgetID).Select(x => new { WidgetID = x.Key, Count = x.Count() }).ToDictionary(x => x.WidgetID, x => x.Count);
 				}
 
 				foreach (var widget in onlyWidgets)
 				{
 					widget.WidgetTemplate = service.WidgetTemplates.FirstOrDefault(x => x.WidgetTemplateID == widget.WidgetTemplateID);
-					widget.EditModeInfo = new WidgetEditModeInformation { UsedTimes = widgeCounts.ContainsKey(widget.WidgetID) ? widgeCounts[widget.WidgetID] : 0 };
+					widget.EditModeInfo = new WidgetEditModeInformation { UsedTimes = widgetCounts.ContainsKey(widget.WidgetID) ? widgetCounts[widget.WidgetID] : 0 };
 				}
 
 				ViewBag.DragableWidgets = onlyWidgets;

@@ -66,11 +66,11 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             }//new edit
 
 
-            AuthUser? useri = await _context.AuthUsers.Include(x => x.Role).SingleOrDefaultAsync(m => m.AuthUserID == id);
-            if (useri == null) return NotFound();
+            AuthUser? user = await _context.AuthUsers.Include(x => x.Role).SingleOrDefaultAsync(m => m.AuthUserID == id);
+            if (user == null) return NotFound();
 
-            PopulateRoles(useri.Role?.AuthRoleID);
-            return View(useri);
+            PopulateRoles(user.Role?.AuthRoleID);
+            return View(user);
 
         }
 

@@ -134,8 +134,8 @@ namespace Seltefen.Web.Areas.Admin.Controllers
         {
             using (var db = service.GetCoreDatabase())
             {
-                List<CommandTemplate> cna = db.CommandTemplates.Where(x => x.CommandTemplateID == ID).ToList();
-                db.CommandTemplates.RemoveRange(cna);
+                List<CommandTemplate> templates = db.CommandTemplates.Where(x => x.CommandTemplateID == ID).ToList();
+                db.CommandTemplates.RemoveRange(templates);
                 db.SaveChanges();
             }
             return RedirectToAction("Index");

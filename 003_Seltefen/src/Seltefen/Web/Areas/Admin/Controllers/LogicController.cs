@@ -150,26 +150,26 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                     opData.customType == "OpCommand" ||
                     opData.customType == "OpCommandGetLastValue")
                 {
-                    List<int> LogicModesAllowd = new List<int>();
+                    List<int> logicModesAllowed = new List<int>();
     
                     if(opData.customType == "OpTriggerCommand")
                     {
                         // Each operator type admits templates whose LogicModes value is in its
                         // set; 7 appears in every set and OpCommandGetLastValue accepts all values
                         // from 1 to 7, so a template with mode 7 shows up in every command panel.
-                        LogicModesAllowd.AddRange(new List<int>() { 1, 4, 5, 7 });
+                        logicModesAllowed.AddRange(new List<int>() { 1, 4, 5, 7 });
                     }
                     else if(opData.customType == "OpFilterCommand")
                     {
-                        LogicModesAllowd.AddRange(new List<int>() { 2, 4, 6, 7 });
+                        logicModesAllowed.AddRange(new List<int>() { 2, 4, 6, 7 });
                     }
                     else if(opData.customType == "OpCommand")
                     {
-                        LogicModesAllowd.AddRange(new List<int>() { 3, 5, 6, 7 });
+                        logicModesAllowed.AddRange(new List<int>() { 3, 5, 6, 7 });
                     }
                     else if(opData.customType == "OpCommandGetLastValue")
                     {
-                        LogicModesAllowd.AddRange(new List<int>() { 1, 2, 3, 4, 5, 6, 7 });
+                        logicModesAllowed.AddRange(new List<int>() { 1, 2, 3, 4, 5, 6, 7 });
                     }
 
                     var templatesAllowed = new List<CommandTemplate>();
@@ -178,7 +178,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
 					{
 						// The list is materialised before the context is disposed, so the view
 						// never queries a closed database.
-						templatesAllowed = coreDB.CommandTemplates.Where(x => LogicModesAllowd.Contains(x.LogicModes)).ToList();
+						templatesAllowed = coreDB.CommandTemplates.Where(x => logicModesAllowed.Contains(x.LogicModes)).ToList();
 					}							
 					return View((string)opData.customType, templatesAllowed);
                 }
@@ -186,24 +186,24 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 {
                     if(opData.customType == "OpCommandPush")
                     {                    
-						var planUserList = new List<AuthUser>();
+						var userList = new List<AuthUser>();
 
 						using (IDBCoreContext coreDB = service.GetCoreDatabase())
-						{ planUserList = coreDB.AuthUsers.ToList(); }
+						{ userList = coreDB.AuthUsers.ToList(); }
 
-						return View((string)opData.customType, planUserList);
+						return View((string)opData.customType, userList);
 					}					
                 }
                 else if(opData.customType == "OpTriggerGeoFence")
                 {
                     if(opData.customType == "OpTriggerGeoFence")
                     {
-                        var planUserList = new List<AuthUser>();
+                        var userList = new List<AuthUser>();
 
 						using (IDBCoreContext coreDB = service.GetCoreDatabase())
-						{ planUserList = coreDB.AuthUsers.ToList(); }
+						{ userList = coreDB.AuthUsers.ToList(); }
 
-						return View((string)opData.customType, planUserList);
+						return View((string)opData.customType, userList);
 					}					
                 }
 
