@@ -85,8 +85,7 @@ namespace Seltefen.Web.Controllers.Components
           ViewBag.LastValueChangedISO = maxLVC.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK", CultureInfo.InvariantCulture);
         }
       }
-      IViewComponentResult ret = await Task.FromResult<IViewComponentResult>(View("RaffWithEndPos", widget));
-      return ret;
+      return await Task.FromResult<IViewComponentResult>(View("RaffWithEndPos", widget));
     }
   }
 }

@@ -114,8 +114,7 @@ namespace Seltefen.Web.Controllers.Components
         return View("Link5", widget);
       }
       // An unhandled template ID renders this text in place of a view.
-      IViewComponentResult ret = await Task.FromResult<IViewComponentResult>(Content("Unknown WidgetTemplateID " + widget.WidgetTemplate.WidgetTemplateID.ToString() + " (SimpleViewComponent)"));
-      return ret;
+      return await Task.FromResult<IViewComponentResult>(Content("Unknown WidgetTemplateID " + widget.WidgetTemplate.WidgetTemplateID.ToString() + " (SimpleViewComponent)"));
     }
   }
 }

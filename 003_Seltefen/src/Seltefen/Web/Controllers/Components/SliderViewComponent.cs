@@ -54,8 +54,7 @@ namespace Seltefen.Web.Controllers.Components
       // value is concatenated into the command URL.
       ViewBag.SliderCmdLnk = Utils.CommandItemToJSUrl(sct, "' + value + '", false, pars);
 #pragma warning restore CS8619 // Die Nullwerttypanmerkungen des Werts entsprechen nicht dem Zieltyp.
-      IViewComponentResult ret = await Task.FromResult<IViewComponentResult>(View("Slider100", widget));
-      return ret;
+      return await Task.FromResult<IViewComponentResult>(View("Slider100", widget));
     }
   }
 }

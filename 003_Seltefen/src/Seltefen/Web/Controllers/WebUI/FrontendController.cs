@@ -43,14 +43,12 @@ namespace Seltefen.Web.Controllers.WebUI
 				_diagnoseAndUsageService.DUData.PageLoadsHomeWeb++;
 			}
 
-			string editmode2 = null;
 			if (editmode != null)
 			{
-				editmode2 = editmode;
 				_session.SetString("editmode", editmode);
 			}
 
-			editmode2 = _session.GetString("editmode");
+			string editmode2 = _session.GetString("editmode");
 
 			var cm = service.FeGenerator.GetPage(id, RoleID, false, editmode2 == "1");
 			ViewBag.Lvl1Id = id;
@@ -111,10 +109,7 @@ namespace Seltefen.Web.Controllers.WebUI
 
 		public IActionResult RenderWidget(int id, string[] args)
 		{
-			Widget wi = null;
-
-			wi = service.FeGenerator.GetWidget(id, RoleID, false, args).TWidget;
-			return View(wi);
+			return View(service.FeGenerator.GetWidget(id, RoleID, false, args).TWidget);
 		}
 	}
 }

@@ -42,8 +42,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
         public async Task<IActionResult> Index()
         {
             hasPremium();
-            var f = await _context.AuthUsers.Include(x => x.Role).ToListAsync();
-            return View(f);
+            return View(await _context.AuthUsers.Include(x => x.Role).ToListAsync());
         }
 
         void PopulateRoles(int? AuthRoleID)

@@ -63,8 +63,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             ViewBag.runtime = _hcfg.Value.Runtime;
 
 
-            var pssi = base.service.PluginsLoaded.Where(w => w.GetAdminStateinfo() != null).Select(x => x.GetAdminStateinfo()).OrderBy(o => o.Order).ToList();
-            this.ViewBag.PluginStateInfos = pssi;
+            this.ViewBag.PluginStateInfos = base.service.PluginsLoaded.Where(w => w.GetAdminStateinfo() != null).Select(x => x.GetAdminStateinfo()).OrderBy(o => o.Order).ToList();
 
             ViewBag.SeltefenIP = "";
             var serverip = base.service.Config.GetConfig(Enums.Config.SERVER_PUBLICIP)?.Value;
@@ -134,8 +133,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
             if (string.IsNullOrWhiteSpace(version))
                 version = getVersion();
 
-            Task<string> res = client.GetStringAsync(PluginController.CloudURL(service) + "api/Update/GetVersion?installedversion=" + version + "&runtime=" + _hcfg.Value.Runtime);
-            string s = await res;
+            string s = await client.GetStringAsync(PluginController.CloudURL(service) + "api/Update/GetVersion?installedversion=" + version + "&runtime=" + _hcfg.Value.Runtime);
             s = s.Replace("\"", "");
 
             if (s[0] == '1')
@@ -164,7 +162,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 if (p.IsEnabled)
                 {
                     progress = "Downloade " + p.AssemblyName + "...";
-                    var file = PluginController.DownloadPlugin(service, p.AssemblyName, p.OnlineAssemblyVersion ?? p.LocalAssemblyVersion, true);
+                    PluginController.DownloadPlugin(service, p.AssemblyName, p.OnlineAssemblyVersion ?? p.LocalAssemblyVersion, true);
                     await Task.Delay(1000);
                 }
             }
@@ -288,7 +286,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 {
                     //validate database
 
-                    string strcmd = "SELECT * FROM Configurations".ToString();
+                    string strcmd = "SELECT * FROM Configurations";
                     using (var conn = new SqliteConnection("Filename=" + fn + ";Pooling=False;"))
                     {
                         using (var command = new SqliteCommand(strcmd, conn))

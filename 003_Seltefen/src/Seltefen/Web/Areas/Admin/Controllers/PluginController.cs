@@ -120,8 +120,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 client.DefaultRequestHeaders.Accept.Clear();
                 var url2checkUpdate = CloudURL(service) + "api/Update/GetPlugins?installedversion=" + version + "&runtime=" + runtime;
                 var content = await client.GetStringAsync(url2checkUpdate);
-                var pluginsResponse = content;
-                var arrayPlugins = JsonConvert.DeserializeObject<JArray>(pluginsResponse);
+                var arrayPlugins = JsonConvert.DeserializeObject<JArray>(content);
                 foreach (var details in arrayPlugins)
                 {
                     Version onlineVersion = new Version(details["newestVersion"].ToString());

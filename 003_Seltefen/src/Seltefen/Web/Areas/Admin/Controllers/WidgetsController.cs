@@ -97,8 +97,7 @@ namespace Seltefen.Web.Areas.Admin.Controllers
 
         public IActionResult Edit(int ID, int? WidgetTemplateID = null)
         {
-            Widget w = null;
-            w = ExpandView(ID, w, WidgetTemplateID);
+            Widget w = ExpandView(ID, null, WidgetTemplateID);
 
             w.WidgetTemplate = service.WidgetTemplates.FirstOrDefault(x => x.WidgetTemplateID == w.WidgetTemplateID);
 
@@ -250,14 +249,12 @@ namespace Seltefen.Web.Areas.Admin.Controllers
                 
                 foreach (var asrc in w.AssignedReceiveCommandsOrdered())
                 {
-                    var nwasrc = new Widget2ReceiveCommand { CommandTemplateID = asrc.CommandTemplateID, IndexCol = asrc.IndexCol };
-                    newW.AssignedReceiveCommands.Add(nwasrc);
+                    newW.AssignedReceiveCommands.Add(new Widget2ReceiveCommand { CommandTemplateID = asrc.CommandTemplateID, IndexCol = asrc.IndexCol });
                 }
 
                 foreach (var assc in w.AssignedSendCommandsOrdered())
                 {
-                    var nwassc = new Widget2SendCommand { CommandTemplateID = assc.CommandTemplateID, IndexCol = assc.IndexCol };
-                    newW.AssignedSendCommands.Add(nwassc);
+                    newW.AssignedSendCommands.Add(new Widget2SendCommand { CommandTemplateID = assc.CommandTemplateID, IndexCol = assc.IndexCol });
                 }
 
                 dbContext.SaveChanges();
