@@ -51,7 +51,8 @@ namespace Seltefen.Base.Models
     }
 
     /// <summary>
-    /// Bits of CommandTemplate.LogicModes: 1 trigger, 2 filter, 4 command.
+    /// OR'ed together they give 7, the CommandTemplate.LogicModes value that offers a template to
+    /// every logic operator (trigger, filter and command).
     /// </summary>
     public static class LogicModes
     {
