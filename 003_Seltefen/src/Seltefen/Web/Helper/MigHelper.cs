@@ -1,6 +1,7 @@
 using Seltefen.Base.Interfaces;
 using Seltefen.Base.Models.DB;
 using Seltefen.Base.Models.DBContext;
+using Seltefen.Base.Models.Widgets;
 using Microsoft.EntityFrameworkCore;
 
 namespace Seltefen.Web.Helper
@@ -75,7 +76,7 @@ namespace Seltefen.Web.Helper
                         string appendSecondState = CheckAndMigFirstIcon(w);
                         CheckAndMigSecondIcon(w, appendSecondState, 7);
                     }
-                    else if (w.WidgetTemplateID == 3)
+                    else if (w.WidgetTemplateID == (int)WidgetTypes.TextWert3)
                     {
                         string appendSecondState = CheckAndMigFirstIcon(w);
                         CheckAndMigSecondIcon(w, appendSecondState, 6);

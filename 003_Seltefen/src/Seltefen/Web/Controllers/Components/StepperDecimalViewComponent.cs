@@ -56,7 +56,7 @@ namespace Seltefen.Web.Controllers.Components
             ViewBag.StepperCmdLnk = Utils.CommandItemToJSUrl(ct, "' + value.toFixed(2) + '", jsNumber: false, otherPara: d);
             //State is set from the widget configuration
             ViewBag.State = Convert.ToDecimal(widget.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 3)?.Value, CultureInfo.InvariantCulture);
-            //StepValue is the inital value of the widget form the configuration
+            //StepValue is the step size of the widget from the configuration
             ViewBag.StepValue = widget.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 4).Value.Replace(",", ".");
 
             //We explicitely look for the receive item in the view component, because a widget can have multiple receive items assiged
