@@ -17,10 +17,11 @@ namespace AspNetCoreGeneratedDocument
     {
         public override async Task ExecuteAsync()
         {
-            // Slat controls are switched by the config with template ID 3. Only the exact string
-            // "1" enables them; a missing entry or any other value counts as off.
-            WidgetConfig bladeConfig = Model.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 3);
-            bool hasBlades = bladeConfig != null && bladeConfig.Value == "1";
+            // Config 3 ("Stop- statt Lamellen-Buttons") replaces the two slat buttons with one stop
+            // button. Only the exact string "1" turns this on; a missing entry or any other value
+            // counts as off.
+            WidgetConfig stopButtonConfig = Model.Configs.FirstOrDefault(x => x.WidgetTemplateConfigID == 3);
+            bool showStopButton = stopButtonConfig != null && stopButtonConfig.Value == "1";
 
             WriteLiteral("<div");
             BeginWriteAttribute("class", " class=\"", 500, "\"", 540, 3);
@@ -87,9 +88,9 @@ namespace AspNetCoreGeneratedDocument
             EndWriteAttribute();
             WriteLiteral("><i class=\"icon icon-arrow-down\"></i></a>\r\n\r\n");
 
-            // With slats enabled, a single BladeDown link is rendered. Otherwise both a BladeUp
+            // With the stop button, a single BladeDown link is rendered. Otherwise both a BladeUp
             // and a BladeDown link appear, each with a different icon.
-            if (hasBlades)
+            if (showStopButton)
             {
                 WriteLiteral("                    <a class=\"space1px btn btn-default btn-w-icon\"");
                 BeginWriteAttribute("href", " href=\"", 1748, "\"", 1773, 1);
