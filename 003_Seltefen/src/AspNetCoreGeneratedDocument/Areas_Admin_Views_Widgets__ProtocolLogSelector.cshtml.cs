@@ -2,11 +2,6 @@
 #nullable restore
 namespace AspNetCoreGeneratedDocument
 {
-#line 1 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-
-#line default
-#line hidden
-
 #line 2 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
 using System.Collections.Generic;
 
@@ -55,39 +50,14 @@ using Seltefen.Base;
 #line default
 #line hidden
 
-#line 10 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-
-#line default
-#line hidden
-
 #line 11 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
 using Seltefen.Base.Models;
 
 #line default
 #line hidden
 
-#line 12 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-
-#line default
-#line hidden
-
-#line 13 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-
-#line default
-#line hidden
-
-#line 14 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-
-#line default
-#line hidden
-
 #line 15 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
 using Seltefen.Base.Models.DB;
-
-#line default
-#line hidden
-
-#line 16 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
 
 #line default
 #line hidden
@@ -110,14 +80,10 @@ using Seltefen.Core.Service;
 #line default
 #line hidden
 
-#line 21 "{proj_basedir}/Areas/Admin/Views/_ViewImports.cshtml"
-
-#line default
-#line hidden
 using Microsoft.EntityFrameworkCore;
     /// <summary>
-    /// Partial view for choosing which log kinds to chart. Its string model is the id of the form
-    /// field that stores the choice as JSON.
+    /// Partial view for choosing which logged keys the protocol widget lists, each with a title.
+    /// Its string model is the id of the form field that stores the choice as JSON.
     /// </summary>
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorSourceChecksumAttribute(@"SHA256", @"7a7376a7659fe6c92d2b35215f8b13a1147d9ac4719967f3206e1a4a2e52bdc8", @"/Areas/Admin/Views/Widgets/_ProtocolLogSelector.cshtml")]
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorSourceChecksumAttribute(@"SHA256", @"51b3810be6dd92bcb02d0d30672b4b0b598436c93094607bb7b81c2cb51a7ae4", @"/Areas/Admin/Views/_ViewImports.cshtml")]
@@ -134,24 +100,6 @@ string
     >
     {
         #line hidden
-        #pragma warning disable 0169
-
-        private string __tagHelperStringValueBuffer;
-        #pragma warning restore 0169
-        private global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperExecutionContext __tagHelperExecutionContext = null;
-        private global::Microsoft.AspNetCore.Razor.Runtime.TagHelpers.TagHelperRunner __tagHelperRunner = null;
-        #pragma warning disable 0169
-
-        private global::System.Collections.Generic.List<string> __backed__tagHelperAttributes = null;
-        #pragma warning restore 0169
-
-        private global::System.Collections.Generic.List<string> __tagHelperAttributes
-        {
-            get
-            {
-                return __backed__tagHelperAttributes ?? (__backed__tagHelperAttributes = new global::System.Collections.Generic.List<string>());
-            }
-        }
         #pragma warning disable 1998
         /// <summary>
         /// Writes the markup and the script. Json2Form runs only once, after jQuery is present.
@@ -164,8 +112,7 @@ string
  
     // The per-key count is returned in the ValAsInt column so it can be read through the Logs
     // entity. The query runs on every render, and an empty Logs table yields no entries at all.
-    var logCountsQuery = dbLogsContext.Logs.FromSqlRaw("SELECT Key, Count(Key) AS ValAsInt FROM Logs GROUP BY Key");
-    var logCounts = logCountsQuery.Select(t => new { t.Key, t.ValAsInt }).ToList();
+    var logCounts = dbLogsContext.Logs.FromSqlRaw("SELECT Key, Count(Key) AS ValAsInt FROM Logs GROUP BY Key").Select(t => new { t.Key, t.ValAsInt }).ToList();
 
 
 
